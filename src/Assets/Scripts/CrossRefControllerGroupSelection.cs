@@ -1,0 +1,64 @@
+using Noesis;
+
+[Noesis.Extended]
+public class CrossRefControllerGroupSelection
+{
+    private Noesis.UIGroupSelectionElement m_UIElement;
+
+    public CrossRefControllerGroupSelection()
+    {
+        m_UIElement = new Noesis.UIGroupSelectionElement();
+    }
+
+    public static CrossRefControllerGroupSelection Create()
+    {
+        return new CrossRefControllerGroupSelection();
+    }
+
+    public void Init(string displayName, string groupName, string description, string imageSource, bool hasList,
+        bool hasAssistant)
+    {
+        Noesis.Button btn = m_UIElement.FindName<Noesis.Button>("ButtonList");
+        if (hasList == true)
+        {
+            btn.Click += OnButtonList;
+            btn.SetContent(MainWindow.GetString("GroupSelectionSelectListBtn"));
+        }
+        else
+        {
+            btn.SetVisibility(Noesis.Visibility.Hidden);
+        }
+
+        Noesis.Button btn2 = m_UIElement.FindName<Noesis.Button>("ButtonAssistant");
+        if (hasAssistant == true)
+        {
+            btn2.Click += OnButtonAssistant;
+            Noesis.TextBlock txt = m_UIElement.FindName<Noesis.TextBlock>("ButtonAssistantText");
+            txt.SetText(MainWindow.GetString("GroupSelectionSelectAssistantBtn"));
+        }
+        else
+        {
+            btn2.SetVisibility(Noesis.Visibility.Hidden);
+        }
+
+        m_UIElement.SetGroupName(displayName);
+        m_UIElement.SetDescription(description);
+        m_UIElement.SetImageSource(imageSource);
+
+    }
+
+    public Noesis.UIGroupSelectionElement GetUIElement()
+    {
+        return m_UIElement;
+    }
+
+    public void OnButtonList(Noesis.BaseComponent b, Noesis.RoutedEventArgs a)
+    {
+    }
+
+    public void OnButtonAssistant(Noesis.BaseComponent b, Noesis.RoutedEventArgs a)
+    {
+        SelectControllerFamilyWindow.CloseDialog();
+        SelectCrossRefGuidedWindow.OpenDialog("controller", true);
+    }
+}
