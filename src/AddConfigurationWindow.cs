@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Noesis;
-using GCListDefines;
-using GCScrollViewerList;
+using static GCScrollViewerList;
 
 public class AddConfigurationWindow
 {
@@ -25,7 +24,7 @@ public class AddConfigurationWindow
         MainWindow.AddUIElement(m_UIListWindow);
 
         StackPanel bottomPanel = m_UIListWindow.FindName<StackPanel>("bottomPanel");
-        bottomPanel.SetVisibility(Visibility.Collapsed);
+        bottomPanel.SetVisibility(Visibility.Visible);
 
         // Next
         m_OkButton = m_UIListWindow.FindName<Button>("btnOK");
@@ -36,7 +35,7 @@ public class AddConfigurationWindow
         
         // Back
         Button backButton = bottomPanel.FindName<Button>("btnBack");
-        backButton.SetVisibility(Visibility.Collapsed);
+        backButton.SetVisibility(Visibility.Visible);
         backButton.SetContent(MainWindow.GetString("GlobalnBackBtn"));
         backButton.Click += OnButtonBack;
 
@@ -327,8 +326,8 @@ public class AddConfigurationWindow
         }
         else
         {
-            m_InfoIcon.SetVisibility(Visibility.Collapsed);
-            infoText.SetVisibility(Visibility.Collapsed);
+            m_InfoIcon.SetVisibility(Visibility.Visible);
+            infoText.SetVisibility(Visibility.Visible);
             infoText.SetText(MainWindow.GetString("AddConfigurationInfoInvalidTxt"));
         }
     }
@@ -336,7 +335,7 @@ public class AddConfigurationWindow
     private void OnNext(BaseComponent b, RoutedEventArgs a)
     {
         AddConfigurationPg2Window.OpenDialog();
-        m_UIListWindow.SetVisibility(Visibility.Visible);
+        m_UIListWindow.SetVisibility(Visibility.Collapsed);
     }
 
     private void OnButtonBack(BaseComponent b, RoutedEventArgs a)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Noesis;
+using Noesis.Extended;
 
 
 /**

@@ -21,7 +21,12 @@ public class GCScrollViewerList
     public ScrollViewerListObject Add(ScrollViewerListObject NewScrollViewerListObject)
     {
         if (NewScrollViewerListObject != null)
+        {
             ScrollViewerList.Add(NewScrollViewerListObject);
+            NewScrollViewerListObject.ScrollView.MouseLeftButtonDown += NewScrollViewerListObject.OnTouch;
+            NewScrollViewerListObject.ScrollView.MouseMove += NewScrollViewerListObject.OnTouchMove;
+            NewScrollViewerListObject.ScrollView.MouseLeftButtonUp += NewScrollViewerListObject.OnTouchLost;
+        }
         return NewScrollViewerListObject;
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Noesis.Extended;
 
 public class SelectCrossReferenceWindow {
     private Noesis.UIAssistantSelectionElement m_guidedElement;

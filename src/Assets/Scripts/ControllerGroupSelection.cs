@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Noesis.Extended;
 
 [Noesis.Extended]
 public class ControllerGroupSelection

@@ -1,4 +1,5 @@
 using Noesis;
+using Noesis.Extended;
 
 [Noesis.Extended]
 public class CrossRefControllerGroupSelection

@@ -1,4 +1,5 @@
 using Noesis;
+using Noesis.Extended;
 
 public class CrossRefExtensionGroupSelection
 {

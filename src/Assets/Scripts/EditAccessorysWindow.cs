@@ -150,11 +150,11 @@ public class EditAccessorysWindow
 
         if (m_partType == "extension")
         {
-            SelectExtensionGuidedWindow.SetUIVisibility(Noesis.Visibility.Collapsed);
+            SelectExtensionGuidedWindow.SetUIVisibility(Noesis.Visibility.Visible);
         }
         else
         {
-            SelectControllerGuidedWindow.SetUIVisibility(Noesis.Visibility.Collapsed);
+            SelectControllerGuidedWindow.SetUIVisibility(Noesis.Visibility.Visible);
         }
 
         m_OnChanged(m_aAccessorys);

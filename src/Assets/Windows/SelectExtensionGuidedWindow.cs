@@ -90,7 +90,7 @@ public class SelectExtensionGuidedWindow
 
         // Create ok Button and set click callback
         StackPanel bottomPanel = m_UIListWindow.FindName("bottomPanel") as StackPanel;
-        bottomPanel.SetVisibility(Visibility.Collapsed);
+        bottomPanel.SetVisibility(Visibility.Visible);
 
         m_OkButton              = m_UIListWindow.FindName("btnOK") as Button;
         m_OkButton.SetIsEnabled(false); // Disable ok-button in default
@@ -102,7 +102,7 @@ public class SelectExtensionGuidedWindow
             // Create checkbox
             m_CheckBox                  = m_UIListWindow.FindName("Checkbox") as CheckBox;
             m_CheckBox.SetContent(MainWindow.GetString("AddExtCheckbox"));
-            m_CheckBox.SetVisibility(Visibility.Collapsed);
+            m_CheckBox.SetVisibility(Visibility.Visible);
             m_CheckBox.Click            += OnKeepOpen;
             m_bKeepOpen                 = false;
         }
@@ -119,7 +119,7 @@ public class SelectExtensionGuidedWindow
 
         // Create Reset-Button and set click callback
         m_ResetButton           = m_UIListWindow.FindName("btnReset") as Button;
-        m_ResetButton.SetVisibility(Visibility.Collapsed);
+        m_ResetButton.SetVisibility(Visibility.Visible);
         m_ResetButton.Click     += OnResetConfiguration;
         m_ResetButton.SetContent(MainWindow.GetString("GlobalResetBtn"));
         if(m_bUnknownDevice)
@@ -133,7 +133,7 @@ public class SelectExtensionGuidedWindow
         }
         else
         {
-            backButton.SetVisibility(Visibility.Collapsed);
+            backButton.SetVisibility(Visibility.Visible);
         }
         backButton.SetContent(MainWindow.GetString("GlobalnBackBtn"));
         backButton.Click        += OnButtonBack;
@@ -142,7 +142,7 @@ public class SelectExtensionGuidedWindow
         if(m_bChangeMode)
         {
             m_DeleteButton          = m_UIListWindow.FindName("btnDelete") as Button;
-            m_DeleteButton.SetVisibility(Visibility.Collapsed);
+            m_DeleteButton.SetVisibility(Visibility.Visible);
             m_DeleteButton.Click    += OnDelete;
             m_DeleteButton.SetContent(MainWindow.GetString("GlobalDeleteBtn"));
         }
@@ -172,17 +172,17 @@ public class SelectExtensionGuidedWindow
         }
         else
         {
-            SetComboElementVisibility(m_guidedElement,"combo1", Visibility.Visible);
-            SetComboElementVisibility(m_guidedElement,"combo2", Visibility.Visible);
-            SetComboElementVisibility(m_guidedElement,"combo3", Visibility.Visible);
+            SetComboElementVisibility(m_guidedElement,"combo1", Visibility.Collapsed);
+            SetComboElementVisibility(m_guidedElement,"combo2", Visibility.Collapsed);
+            SetComboElementVisibility(m_guidedElement,"combo3", Visibility.Collapsed);
         }
 
-        SetComboElementVisibility(m_guidedElement,"combo4", Visibility.Visible);
-        SetComboElementVisibility(m_guidedElement,"combo5", Visibility.Visible);
-        SetComboElementVisibility(m_guidedElement,"combo6", Visibility.Visible);
-        SetComboElementVisibility(m_guidedElement,"combo7", Visibility.Visible);
+        SetComboElementVisibility(m_guidedElement,"combo4", Visibility.Collapsed);
+        SetComboElementVisibility(m_guidedElement,"combo5", Visibility.Collapsed);
+        SetComboElementVisibility(m_guidedElement,"combo6", Visibility.Collapsed);
+        SetComboElementVisibility(m_guidedElement,"combo7", Visibility.Collapsed);
 
-        SetTextElementVisibility(m_guidedElement, "text1", Visibility.Visible);
+        SetTextElementVisibility(m_guidedElement, "text1", Visibility.Collapsed);
 
         if(!m_bUnknownDevice)
             UpdateComboboxData();
@@ -214,7 +214,7 @@ public class SelectExtensionGuidedWindow
             UpdateComboboxData();
 
             // Edit Accessories element
-            SetTextElementVisibility(m_guidedElement,"text1", Visibility.Collapsed);
+            SetTextElementVisibility(m_guidedElement,"text1", Visibility.Visible);
             ReloadAccessorys();
 
             var linkedText      = m_guidedElement.FindName("text1Btn")     as Button;
@@ -455,7 +455,7 @@ public class SelectExtensionGuidedWindow
     void OnEditAccessories(BaseComponent b, RoutedEventArgs a)
     {
         EditAccessorysWindow.OpenDialog(m_ExtensionId, m_AccessoryData, OnAccessoriesChanged);
-        m_UIListWindow.SetVisibility(Visibility.Visible);
+        m_UIListWindow.SetVisibility(Visibility.Collapsed);
     }
 
     void OnAccessoriesChanged(Dictionary<string, int> newAccessories)

@@ -25,13 +25,13 @@ public class AddConfigurationPg2Window
 
         // customize buttons
         StackPanel bottomPanel = m_UIListWindow.FindName("bottomPanel") as StackPanel;
-        bottomPanel.SetVisibility(Visibility.Collapsed);
+        bottomPanel.SetVisibility(Visibility.Visible);
         bottomPanel.SetHorizontalAlignment(HorizontalAlignment.Left);
 
         Button buttonOk = bottomPanel.FindName("btnOK") as Button;
-        buttonOk.SetVisibility(Visibility.Visible);
+        buttonOk.SetVisibility(Visibility.Collapsed);
         Button buttonBack = bottomPanel.FindName("btnBack") as Button;
-        buttonBack.SetVisibility(Visibility.Collapsed);
+        buttonBack.SetVisibility(Visibility.Visible);
         buttonBack.SetContent(MainWindow.GetString("GlobalnBackBtn"));
         buttonBack.Click += OnButtonBack;
 
@@ -90,7 +90,7 @@ public class AddConfigurationPg2Window
     private void OnButtonBack(BaseComponent b, RoutedEventArgs a)
     {
         CloseDialog();
-        AddConfigurationWindow.SetUIVisibility(Visibility.Collapsed);
+        AddConfigurationWindow.SetUIVisibility(Visibility.Visible);
     }
 
     private void OnCloseButton(BaseComponent b, RoutedEventArgs a)

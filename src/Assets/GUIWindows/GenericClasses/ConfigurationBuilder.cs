@@ -1270,8 +1270,8 @@ public class ConfigurationBuilder{
                     strAI2CStandard = "TMC2AI2";
                     strAI2CGold = "TMC2AI2";
                     strTI2C = "TMC2TI2";
-                    strAQ2C = "TMC2AQ2V";
-                    strAQ2CV = "TMC2AQ2C";
+                    strAQ2C = "TMC2AQ2C";
+                    strAQ2CV = "TMC2AQ2V";
                 }
                 else if (oValue.m_oPart.Family == "M241")
                 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Noesis;
-using GCSelectableToggleButton;
-using GCScrollViewerList;
+using static GCScrollViewerList;
 
 public class PartsDetailsWindow {
     private ListBox controllerList;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Noesis;
-using GCSelectableToggleButton;
 using System;
 
 public class PopUpButtonListExport {

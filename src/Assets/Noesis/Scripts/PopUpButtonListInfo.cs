@@ -1,6 +1,5 @@
 using UnityEngine;
 using Noesis;
-using GCSelectableToggleButton;
 
 public class PopUpButtonListInfo {
     private static UIPopUpButtonListInfo m_UIPopUp;

@@ -1,4 +1,3 @@
-using GCNoesis;
 using Noesis.Extended;
 using UnityEngine;
 

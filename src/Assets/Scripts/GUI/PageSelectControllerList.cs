@@ -1,6 +1,5 @@
 using System;
 using Noesis;
-using GCNoesis;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
@@ -132,7 +131,7 @@ namespace Noesis.Extended
         {
             OnClose(null, null);
             CloseDialog();
-            ProjectData project = MainWindow.GetInstance().GetProject();
+            Project project = MainWindow.GetInstance().GetProject();
             project.AddConfiguration(m_ControllerId);
         }
       

@@ -1,6 +1,5 @@
 using System;
 using Noesis;
-using GCNoesis;
 using UnityEngine;
 using Object = System.Object;
 

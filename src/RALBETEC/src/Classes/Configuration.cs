@@ -307,24 +307,24 @@ public class Configuration
 
         if (bShow)
         {
-            poTMRow1.SetVisibility(Noesis.Visibility.Collapsed);
-            poTMRow2.SetVisibility(Noesis.Visibility.Collapsed);
-            poRow1.SetVisibility(Noesis.Visibility.Collapsed);
+            poTMRow1.SetVisibility(Noesis.Visibility.Visible);
+            poTMRow2.SetVisibility(Noesis.Visibility.Visible);
+            poRow1.SetVisibility(Noesis.Visibility.Visible);
             if (m_nCurrentIsland > 0)
             {
-                poRow2.SetVisibility(Noesis.Visibility.Collapsed);
+                poRow2.SetVisibility(Noesis.Visibility.Visible);
             }
             else
             {
-                poRow2.SetVisibility(Noesis.Visibility.Visible);
+                poRow2.SetVisibility(Noesis.Visibility.Collapsed);
             }
         }
         else
         {
-            poTMRow1.SetVisibility(Noesis.Visibility.Visible);
-            poTMRow2.SetVisibility(Noesis.Visibility.Visible);
-            poRow1.SetVisibility(Noesis.Visibility.Visible);
-            poRow2.SetVisibility(Noesis.Visibility.Visible);
+            poTMRow1.SetVisibility(Noesis.Visibility.Collapsed);
+            poTMRow2.SetVisibility(Noesis.Visibility.Collapsed);
+            poRow1.SetVisibility(Noesis.Visibility.Collapsed);
+            poRow2.SetVisibility(Noesis.Visibility.Collapsed);
         }
 
         for (int j = 0; j < m_aIslands.Count; j++)
@@ -664,28 +664,28 @@ public class Configuration
 
         if (bShow)
         {
-            plusButton.SetVisibility(Noesis.Visibility.Visible);
-            plusButton2.SetVisibility(Noesis.Visibility.Visible);
-            tmCount1.SetVisibility(Noesis.Visibility.Visible);
-            tmCount2.SetVisibility(Noesis.Visibility.Visible);
-            txtCount1.SetVisibility(Noesis.Visibility.Visible);
-            txtCount2.SetVisibility(Noesis.Visibility.Visible);
+            plusButton.SetVisibility(Noesis.Visibility.Collapsed);
+            plusButton2.SetVisibility(Noesis.Visibility.Collapsed);
+            tmCount1.SetVisibility(Noesis.Visibility.Collapsed);
+            tmCount2.SetVisibility(Noesis.Visibility.Collapsed);
+            txtCount1.SetVisibility(Noesis.Visibility.Collapsed);
+            txtCount2.SetVisibility(Noesis.Visibility.Collapsed);
         }
         else
         {
             if (GetIslandCount() == 1)
             {
-                plusButton.SetVisibility(Noesis.Visibility.Collapsed);
+                plusButton.SetVisibility(Noesis.Visibility.Visible);
             }
             else if(GetIslandCount() == 2)
             {
-                plusButton2.SetVisibility(Noesis.Visibility.Collapsed);
+                plusButton2.SetVisibility(Noesis.Visibility.Visible);
             }
 
-            tmCount1.SetVisibility(Noesis.Visibility.Collapsed);
-            tmCount2.SetVisibility(Noesis.Visibility.Collapsed);
-            txtCount1.SetVisibility(Noesis.Visibility.Collapsed);
-            txtCount2.SetVisibility(Noesis.Visibility.Collapsed);
+            tmCount1.SetVisibility(Noesis.Visibility.Visible);
+            tmCount2.SetVisibility(Noesis.Visibility.Visible);
+            txtCount1.SetVisibility(Noesis.Visibility.Visible);
+            txtCount2.SetVisibility(Noesis.Visibility.Visible);
         }
 
         for (int j = 0; j < m_aIslands.Count; j++)
@@ -972,7 +972,7 @@ public class Configuration
                 // 24v
                 int n24v = oPart.GetCurrentValue("24vio");
                 Noesis.Border oBorderValue = oPanel24v.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
+                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
                 Noesis.TextBlock oTextblock = oBorderValue.GetChild().As<Noesis.TextBlock>();
                 if (!bTm4)
                 {
@@ -988,7 +988,7 @@ public class Configuration
                 // 5v
                 int n5v = oPart.GetCurrentValue("5vtm3");
                 oBorderValue = oPanel5v.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
+                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
                 oTextblock = oBorderValue.GetChild().As<Noesis.TextBlock>();
                 if (!bTm4)
                 {
@@ -1004,7 +1004,7 @@ public class Configuration
                 // width
                 float fPhyisicalWidth = oPart.GetPhysicalWidth();
                 oBorderValue = oPanelWidth.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
+                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
                 oTextblock = oBorderValue.GetChild().As<Noesis.TextBlock>();
                 oTextblock.SetText(MainWindow.GetMetricalWidthValue(fPhyisicalWidth));
 
@@ -1025,11 +1025,11 @@ public class Configuration
             for (int i = island.Count; i < c_MaxAnnotationsPerIsland; i++)
             {
                 Noesis.Border oBorderValue = oPanel24v.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
+                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
                 oBorderValue = oPanel5v.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
+                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
                 oBorderValue = oPanelWidth.GetChildren().Get((uint)i).As<Noesis.Border>();
-                oBorderValue.SetVisibility(Noesis.Visibility.Visible);
+                oBorderValue.SetVisibility(Noesis.Visibility.Collapsed);
             }
 
         }

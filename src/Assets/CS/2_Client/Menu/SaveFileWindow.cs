@@ -1,6 +1,6 @@
 using System.IO;
 using Noesis;
-using GCScrollViewerList;
+using static GCScrollViewerList;
 using UnityEngine;
 public class SaveFileWindow
 {

@@ -1,0 +1,11 @@
+namespace Noesis
+{
+    [UserControlSource("Assets/Noesis/Xaml/UIAssistantSelectionElement.xaml")]
+    public class UIAssistantSelectionElement : UserControl
+    {
+        public void SetGroupName(string strName)
+        {
+            FindName<TextBlock>("GroupName").SetText(strName);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Noesis
+{
+    [UserControlSource("Assets/Noesis/Xaml/UIControllerListElement.xaml")]
+    public class UIControllerListElement : UserControl
+    {
+    }
+}

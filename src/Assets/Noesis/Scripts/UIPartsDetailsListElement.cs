@@ -1,0 +1,7 @@
+namespace Noesis
+{
+    [UserControlSource("Assets/Noesis/Xaml/UIPartsDetailsListElement.xaml")]
+    public class UIPartsDetailsListElement : UserControl
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Noesis
+{
+    [UserControlSource("Assets/Noesis/Xaml/UISubstitutionSelectionElement.xaml")]
+    public class UISubstitutionSelectionElement : UserControl
+    {
+    }
+}

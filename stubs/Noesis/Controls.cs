@@ -1,0 +1,582 @@
+// Stand-in for NoesisGUI: panels, text, images, buttons, content and user controls, scroll viewers and lists.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace Noesis
+{
+    public class Control : FrameworkElement
+    {
+        private Brush m_Background;
+        private Brush m_Foreground;
+        private float m_FontSize;
+        private FontWeight m_FontWeight;
+        private Thickness m_BorderThickness;
+        private int m_TabIndex;
+
+        public event MouseButtonEventHandler MouseDoubleClick;
+
+        public void SetBackground(Brush brush)
+        {
+            m_Background = brush;
+        }
+
+        public void SetForeground(Brush brush)
+        {
+            m_Foreground = brush;
+        }
+
+        public void SetFontSize(float size)
+        {
+            m_FontSize = size;
+        }
+
+        public void SetFontWeight(FontWeight weight)
+        {
+            m_FontWeight = weight;
+        }
+
+        public void SetBorderThickness(Thickness thickness)
+        {
+            m_BorderThickness = thickness;
+        }
+
+        public void SetTabIndex(int index)
+        {
+            m_TabIndex = index;
+        }
+
+        public int GetTabIndex()
+        {
+            return m_TabIndex;
+        }
+
+        internal void OnMouseDoubleClick()
+        {
+            if (MouseDoubleClick != null)
+                MouseDoubleClick(this, new MouseButtonEventArgs());
+        }
+    }
+
+    public class ContentControl : Control
+    {
+        private BaseComponent m_Content;
+
+        /// <summary>
+        /// A string is boxed; a UIElement becomes the visual child.
+        /// </summary>
+        public void SetContent(object content)
+        {
+            UIElement old = m_Content as UIElement;
+            if (old != null && old.m_Parent == this)
+                old.m_Parent = null;
+            m_Content = BaseComponent.Box(content);
+            UIElement element = m_Content as UIElement;
+            if (element != null)
+                element.m_Parent = this;
+        }
+
+        public BaseComponent GetContent()
+        {
+            return m_Content;
+        }
+
+        internal override List<Visual> GetVisualChildren()
+        {
+            List<Visual> children = new List<Visual>();
+            if (m_Content is UIElement)
+                children.Add((UIElement)m_Content);
+            return children;
+        }
+    }
+
+    /// <summary>
+    /// A class with [UserControlSource(path)] loads its view in this constructor, so the derived
+    /// constructor can FindName the view's elements; FindName on it searches its view.
+    /// </summary>
+    public class UserControl : ContentControl
+    {
+        internal Dictionary<string, FrameworkElement> m_ViewScope;
+
+        public UserControl()
+        {
+            UserControlSourceAttribute source = GetType().GetCustomAttribute<UserControlSourceAttribute>(false);
+            if (source != null)
+                XamlReader.LoadView(this, Path.Combine(AppContext.BaseDirectory, source.Path));
+        }
+
+        internal override Dictionary<string, FrameworkElement> GetNameScope()
+        {
+            return m_ViewScope != null ? m_ViewScope : base.GetNameScope();
+        }
+    }
+
+    public class Label : ContentControl
+    {
+    }
+
+    public class ListBoxItem : ContentControl
+    {
+    }
+
+    public class ComboBoxItem : ListBoxItem
+    {
+    }
+
+    public class ScrollViewer : ContentControl
+    {
+        private PanningMode m_PanningMode;
+        private float m_HorizontalOffset;
+        private float m_VerticalOffset;
+
+        public void SetPanningMode(PanningMode mode)
+        {
+            m_PanningMode = mode;
+        }
+
+        public float GetHorizontalOffset()
+        {
+            return m_HorizontalOffset;
+        }
+
+        public float GetVerticalOffset()
+        {
+            return m_VerticalOffset;
+        }
+
+        public void ScrollToVerticalOffset(float offset)
+        {
+            m_VerticalOffset = offset;
+        }
+
+        public float GetViewportHeight()
+        {
+            return GetActualHeight();
+        }
+
+        /// <summary>
+        /// Nothing is laid out: the content takes no height.
+        /// </summary>
+        public float GetExtentHeight()
+        {
+            return 0f;
+        }
+    }
+
+    public class BaseButton : ContentControl
+    {
+        public delegate void ClickDelegate(BaseComponent sender, RoutedEventArgs e);
+
+        public event ClickDelegate Click;
+
+        /// <summary>
+        /// A user's click (the player's).
+        /// </summary>
+        internal virtual void OnClick()
+        {
+            if (Click != null)
+                Click(this, new RoutedEventArgs());
+        }
+    }
+
+    public class Button : BaseButton
+    {
+    }
+
+    public class ToggleButton : BaseButton
+    {
+        private bool? m_bChecked = false;
+
+        public event RoutedEventHandler Checked;
+        public event RoutedEventHandler Unchecked;
+
+        public void SetIsChecked(bool? isChecked)
+        {
+            if (m_bChecked == isChecked)
+                return;
+            m_bChecked = isChecked;
+            if (isChecked == true && Checked != null)
+                Checked(this, new RoutedEventArgs());
+            if (isChecked == false && Unchecked != null)
+                Unchecked(this, new RoutedEventArgs());
+        }
+
+        public bool? GetIsChecked()
+        {
+            return m_bChecked;
+        }
+
+        internal override void OnClick()
+        {
+            SetIsChecked(m_bChecked != true);
+            base.OnClick();
+        }
+    }
+
+    public class CheckBox : ToggleButton
+    {
+    }
+
+    public class RadioButton : ToggleButton
+    {
+        internal override void OnClick()
+        {
+            SetIsChecked(true);
+            base.OnClick();
+        }
+    }
+
+    public class Panel : FrameworkElement
+    {
+        private UIElementCollection m_Children;
+        private Brush m_Background;
+
+        public Panel()
+        {
+            m_Children = new UIElementCollection(this);
+        }
+
+        public UIElementCollection GetChildren()
+        {
+            return m_Children;
+        }
+
+        public void SetBackground(Brush brush)
+        {
+            m_Background = brush;
+        }
+
+        internal override List<Visual> GetVisualChildren()
+        {
+            return m_Children.m_Items.Cast<Visual>().ToList();
+        }
+    }
+
+    public class StackPanel : Panel
+    {
+        private Orientation m_Orientation = Orientation.Vertical;
+
+        public void SetOrientation(Orientation orientation)
+        {
+            m_Orientation = orientation;
+        }
+
+        public Orientation GetOrientation()
+        {
+            return m_Orientation;
+        }
+    }
+
+    public class Grid : Panel
+    {
+    }
+
+    public class Canvas : Panel
+    {
+    }
+
+    public class Border : FrameworkElement
+    {
+        private UIElement m_Child;
+        private Thickness m_BorderThickness;
+        private Brush m_BorderBrush;
+        private Brush m_Background;
+
+        public void SetChild(UIElement child)
+        {
+            if (m_Child != null && m_Child.m_Parent == this)
+                m_Child.m_Parent = null;
+            m_Child = child;
+            if (child != null)
+                child.m_Parent = this;
+        }
+
+        public UIElement GetChild()
+        {
+            return m_Child;
+        }
+
+        public void SetBorderThickness(Thickness thickness)
+        {
+            m_BorderThickness = thickness;
+        }
+
+        public void SetBorderBrush(Brush brush)
+        {
+            m_BorderBrush = brush;
+        }
+
+        public void SetBackground(Brush brush)
+        {
+            m_Background = brush;
+        }
+
+        internal override List<Visual> GetVisualChildren()
+        {
+            List<Visual> children = new List<Visual>();
+            if (m_Child != null)
+                children.Add(m_Child);
+            return children;
+        }
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        private string m_Text = string.Empty;
+        private TextWrapping m_TextWrapping;
+        private TextAlignment m_TextAlignment;
+        private float m_FontSize;
+        private FontWeight m_FontWeight;
+        private Brush m_Foreground;
+
+        public TextBlock()
+        {
+        }
+
+        public TextBlock(string text)
+        {
+            m_Text = text;
+        }
+
+        public void SetText(string text)
+        {
+            m_Text = text;
+        }
+
+        public string GetText()
+        {
+            return m_Text;
+        }
+
+        public void SetTextWrapping(TextWrapping wrapping)
+        {
+            m_TextWrapping = wrapping;
+        }
+
+        public void SetTextAlignment(TextAlignment alignment)
+        {
+            m_TextAlignment = alignment;
+        }
+
+        public void SetFontSize(float size)
+        {
+            m_FontSize = size;
+        }
+
+        public void SetFontWeight(FontWeight weight)
+        {
+            m_FontWeight = weight;
+        }
+
+        public void SetForeground(Brush brush)
+        {
+            m_Foreground = brush;
+        }
+    }
+
+    public class TextBox : Control
+    {
+        private string m_Text = string.Empty;
+        private int m_MaxLength;
+        private int m_MaxLines;
+        private TextWrapping m_TextWrapping;
+
+        /// <summary>
+        /// Raised whenever the text changes, by the user or by code.
+        /// </summary>
+        public event RoutedEventHandler TextChanged;
+
+        public void SetText(string text)
+        {
+            if (m_Text == text)
+                return;
+            m_Text = text;
+            if (TextChanged != null)
+                TextChanged(this, new RoutedEventArgs());
+        }
+
+        public string GetText()
+        {
+            return m_Text;
+        }
+
+        public void SetMaxLength(int length)
+        {
+            m_MaxLength = length;
+        }
+
+        public void SetMaxLines(int lines)
+        {
+            m_MaxLines = lines;
+        }
+
+        public void SetTextWrapping(TextWrapping wrapping)
+        {
+            m_TextWrapping = wrapping;
+        }
+    }
+
+    public class Image : FrameworkElement
+    {
+        private ImageSource m_Source;
+        private Stretch m_Stretch;
+
+        public void SetSource(ImageSource source)
+        {
+            m_Source = source;
+        }
+
+        public ImageSource GetSource()
+        {
+            return m_Source;
+        }
+
+        public void SetStretch(Stretch stretch)
+        {
+            m_Stretch = stretch;
+        }
+    }
+
+    public class ItemsControl : Control
+    {
+        private ItemCollection m_Items;
+
+        public ItemsControl()
+        {
+            SetItems(new ItemCollection());
+        }
+
+        public ItemCollection GetItems()
+        {
+            return m_Items;
+        }
+
+        /// <summary>
+        /// The collection becomes the items: later changes to it show in the list.
+        /// </summary>
+        public void SetItemsSource(Collection source)
+        {
+            SetItems(source != null ? new ItemCollection(source) : new ItemCollection());
+        }
+
+        private void SetItems(ItemCollection items)
+        {
+            if (m_Items != null)
+                m_Items.m_Store.m_Changed -= OnItemsChanged;
+            m_Items = items;
+            m_Items.m_Store.m_Changed += OnItemsChanged;
+            OnItemsChanged();
+        }
+
+        internal virtual void OnItemsChanged()
+        {
+        }
+    }
+
+    public class Selector : ItemsControl
+    {
+        private BaseComponent m_SelectedItem;
+
+        /// <summary>
+        /// Raised whenever the selection changes, by the user, by code, or because the selected item left the items.
+        /// </summary>
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        public int GetSelectedIndex()
+        {
+            return m_SelectedItem != null ? GetItems().m_Items.IndexOf(m_SelectedItem) : -1;
+        }
+
+        public void SetSelectedIndex(int index)
+        {
+            List<BaseComponent> items = GetItems().m_Items;
+            Select(index >= 0 && index < items.Count ? items[index] : null);
+        }
+
+        public BaseComponent GetSelectedItem()
+        {
+            return m_SelectedItem;
+        }
+
+        public void SetSelectedItem(BaseComponent item)
+        {
+            Select(GetItems().m_Items.Contains(item) ? item : null);
+        }
+
+        private void Select(BaseComponent item)
+        {
+            if (item == m_SelectedItem)
+                return;
+            m_SelectedItem = item;
+            if (SelectionChanged != null)
+                SelectionChanged(this, new SelectionChangedEventArgs());
+        }
+
+        internal override void OnItemsChanged()
+        {
+            if (m_SelectedItem != null && !GetItems().m_Items.Contains(m_SelectedItem))
+                Select(null);
+        }
+    }
+
+    /// <summary>
+    /// Template: a Border whose child is the ScrollViewer of the rows.
+    /// </summary>
+    public class ListBox : Selector
+    {
+        private Border m_Template = new Border();
+        private SelectionMode m_SelectionMode;
+
+        public ListBox()
+        {
+            m_Template.SetChild(new ScrollViewer());
+            m_Template.m_Parent = this;
+        }
+
+        public void SetSelectionMode(SelectionMode mode)
+        {
+            m_SelectionMode = mode;
+        }
+
+        internal override List<Visual> GetVisualChildren()
+        {
+            return new List<Visual> { m_Template };
+        }
+    }
+
+    public class ListView : ListBox
+    {
+    }
+
+    /// <summary>
+    /// Template: a Grid whose child 0 is the drop-down ToggleButton; the drop-down is open while it is checked.
+    /// </summary>
+    public class ComboBox : Selector
+    {
+        private Grid m_Template = new Grid();
+        private ToggleButton m_DropDown = new ToggleButton();
+
+        public ComboBox()
+        {
+            m_Template.GetChildren().Add(m_DropDown);
+            m_Template.m_Parent = this;
+        }
+
+        public void SetIsDropDownOpen(bool open)
+        {
+            m_DropDown.SetIsChecked(open);
+        }
+
+        public bool GetIsDropDownOpen()
+        {
+            return m_DropDown.GetIsChecked() == true;
+        }
+
+        internal override List<Visual> GetVisualChildren()
+        {
+            return new List<Visual> { m_Template };
+        }
+    }
+}

@@ -1,0 +1,429 @@
+// Stand-in for Unity's player and for the mouse, keyboard and screen: builds the scene, runs frames, takes typed commands.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Noesis;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+    /// <summary>
+    /// Commands, one a line:
+    ///   click NAME [N]               the N-th (from 1) visible element named NAME is clicked
+    ///   select NAME INDEX [N]        item INDEX (from 0) of a list or combo box is chosen
+    ///   doubleclick NAME INDEX [N]   the item is chosen and double-clicked
+    ///   type NAME TEXT               the text box's text becomes TEXT (the rest of the line, may be empty);
+    ///   type NAME "TEXT" [N]         the same, quoted, for the N-th text box named NAME
+    ///   show                         prints the visible elements
+    ///   quit
+    /// </summary>
+    public class Player
+    {
+        private const int c_MaxFrames = 100;
+
+        private NoesisGUIPanel m_Panel;
+
+        /// <summary>
+        /// An element met on the walk through the screen, with what its ancestors allow.
+        /// </summary>
+        private class Node
+        {
+            public UIElement Element;
+            public bool Visible;
+            public bool Enabled;
+        }
+
+        /// <summary>
+        /// The program reads its command line (args) itself, from Environment.GetCommandLineArgs().
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            Player player = new Player();
+            player.Start(args);
+            string sLine;
+            while ((sLine = Console.ReadLine()) != null && sLine.Trim() != "quit")
+            {
+                player.Execute(sLine);
+            }
+        }
+
+        /// <summary>
+        /// Builds the scene (main window object with the Noesis panel, MainWindow and Coroutiner; a main camera),
+        /// calls Awake and Start and runs the first frames. Called again, it starts the program anew.
+        /// </summary>
+        public void Start(string[] args)
+        {
+            PlayerLoop.Reset();
+            GameObject main = new GameObject("MainWindow");
+            m_Panel = main.AddComponent<NoesisGUIPanel>();
+            m_Panel._xamlFile = "Assets/Noesis/Xaml/MainWindow.xaml";
+            main.AddComponent<MainWindow>();
+            main.AddComponent<Coroutiner>();
+            new GameObject("Main Camera").AddComponent<Camera>();
+            PlayerLoop.Awake();
+            PlayerLoop.Start();
+            RunFrames();
+        }
+
+        /// <summary>
+        /// Runs one command, then frames until no coroutine waits (at most 100), and returns all that was
+        /// printed meanwhile (also written to the console). An exception of the program is printed as a line
+        /// "exception: ..." (its stack trace goes to stderr) and the player goes on, as Unity's player does.
+        /// </summary>
+        public string Execute(string line)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Run(line);
+                RunFrames();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+                Console.Error.WriteLine(e);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            console.Write(output.ToString());
+            return output.ToString();
+        }
+
+        private void RunFrames()
+        {
+            int nFrames = 0;
+            do
+            {
+                PlayerLoop.Frame();
+                nFrames++;
+            }
+            while (!PlayerLoop.IsIdle() && nFrames < c_MaxFrames);
+        }
+
+        private void Run(string line)
+        {
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return;
+            }
+            int nNumber;
+            bool bNumbers = words.Skip(2).All(word => int.TryParse(word, out nNumber));
+            switch (words[0])
+            {
+                case "show":
+                    Show(m_Panel.GetContent(), 0);
+                    return;
+                case "quit":
+                    return;
+                case "click":
+                    if ((words.Length == 2 || words.Length == 3) && bNumbers)
+                    {
+                        Click(words[1], Number(words, 2));
+                        return;
+                    }
+                    break;
+                case "select":
+                case "doubleclick":
+                    if ((words.Length == 3 || words.Length == 4) && bNumbers)
+                    {
+                        Select(words[0], words[1], int.Parse(words[2]), Number(words, 3));
+                        return;
+                    }
+                    break;
+                case "type":
+                    if (words.Length >= 2)
+                    {
+                        Type(line);
+                        return;
+                    }
+                    break;
+            }
+            Console.WriteLine("usage: click NAME [N] | select NAME INDEX [N] | doubleclick NAME INDEX [N] | type NAME TEXT | type NAME \"TEXT\" [N] | show | quit");
+        }
+
+        private static int Number(string[] words, int nIndex)
+        {
+            return words.Length > nIndex ? int.Parse(words[nIndex]) : 1;
+        }
+
+        private void Click(string name, int n)
+        {
+            UIElement element = Target("click", name, n);
+            if (element == null)
+            {
+                return;
+            }
+            BaseButton button = element as BaseButton;
+            if (button == null)
+            {
+                Console.WriteLine("click: " + name + " is a " + element.GetType().Name + ", nothing to click");
+                return;
+            }
+            button.OnClick();
+        }
+
+        /// <summary>
+        /// A combo box opens its drop-down, takes the item and closes it; a double-click selects, then double-clicks.
+        /// </summary>
+        private void Select(string command, string name, int nItem, int n)
+        {
+            UIElement element = Target(command, name, n);
+            if (element == null)
+            {
+                return;
+            }
+            Selector selector = element as Selector;
+            if (selector == null)
+            {
+                Console.WriteLine(command + ": " + name + " is a " + element.GetType().Name + ", not a list");
+                return;
+            }
+            if (nItem < 0 || nItem >= selector.GetItems().Count())
+            {
+                Console.WriteLine(command + ": " + name + " has no item " + nItem + " (" + selector.GetItems().Count() + " items)");
+                return;
+            }
+            ComboBox combo = selector as ComboBox;
+            if (combo != null)
+            {
+                combo.SetIsDropDownOpen(true);
+            }
+            selector.SetSelectedIndex(nItem);
+            if (combo != null)
+            {
+                combo.SetIsDropDownOpen(false);
+            }
+            if (command == "doubleclick")
+            {
+                selector.OnMouseDoubleClick();
+            }
+        }
+
+        private void Type(string line)
+        {
+            Match match = Regex.Match(line, "^\\s*type\\s+(\\S+) ?(.*)$");
+            string name = match.Groups[1].Value;
+            string text = match.Groups[2].Value;
+            int n = 1;
+            Match quoted = Regex.Match(text, "^\"(.*)\"\\s*(\\d*)\\s*$");
+            if (quoted.Success)
+            {
+                text = quoted.Groups[1].Value;
+                n = quoted.Groups[2].Value.Length > 0 ? int.Parse(quoted.Groups[2].Value) : 1;
+            }
+            UIElement element = Target("type", name, n);
+            if (element == null)
+            {
+                return;
+            }
+            TextBox textBox = element as TextBox;
+            if (textBox == null)
+            {
+                Console.WriteLine("type: " + name + " is a " + element.GetType().Name + ", not a text box");
+                return;
+            }
+            textBox.SetText(text);
+        }
+
+        /// <summary>
+        /// The n-th visible element named so, if it takes input; else prints why not.
+        /// </summary>
+        private UIElement Target(string command, string name, int n)
+        {
+            List<Node> named = new List<Node>();
+            Walk(m_Panel.GetContent(), true, true, named);
+            named.RemoveAll(node => !(node.Element is FrameworkElement) || ((FrameworkElement)node.Element).GetName() != name);
+            List<Node> visible = named.Where(node => node.Visible).ToList();
+            if (named.Count == 0)
+            {
+                Console.WriteLine(command + ": " + name + " not found");
+            }
+            else if (visible.Count == 0)
+            {
+                Console.WriteLine(command + ": " + name + " is hidden");
+            }
+            else if (visible.Count < n)
+            {
+                Console.WriteLine(command + ": " + name + " " + n + " not found (" + visible.Count + " visible)");
+            }
+            else if (!visible[n - 1].Enabled)
+            {
+                Console.WriteLine(command + ": " + name + " is disabled");
+            }
+            else
+            {
+                return visible[n - 1].Element;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Every element of the screen in order; a list's rows hold its items (and their buttons) instead of its template.
+        /// </summary>
+        private void Walk(UIElement element, bool bVisible, bool bEnabled, List<Node> nodes)
+        {
+            bVisible = bVisible && element.GetVisibility() == Visibility.Visible;
+            bEnabled = bEnabled && element.GetIsEnabled();
+            nodes.Add(new Node { Element = element, Visible = bVisible, Enabled = bEnabled });
+            foreach (UIElement child in Children(element))
+            {
+                Walk(child, bVisible, bEnabled, nodes);
+            }
+        }
+
+        private static IEnumerable<UIElement> Children(UIElement element)
+        {
+            Selector selector = element as Selector;
+            if (selector == null)
+            {
+                return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => (UIElement)VisualTreeHelper.GetChild(element, (uint)i));
+            }
+            List<UIElement> children = new List<UIElement>();
+            for (uint i = 0; i < selector.GetItems().Count(); i++)
+            {
+                children.AddRange(Row(selector.GetItems().Get(i)));
+            }
+            return children;
+        }
+
+        /// <summary>
+        /// An item that is an element shows itself; a data item shows its properties, its element properties below.
+        /// </summary>
+        private static IEnumerable<UIElement> Row(BaseComponent item)
+        {
+            if (item is UIElement)
+            {
+                return new[] { (UIElement)item };
+            }
+            return Properties(item).Select(p => p.GetValue(item)).OfType<UIElement>();
+        }
+
+        private static IEnumerable<PropertyInfo> Properties(BaseComponent item)
+        {
+            return item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0);
+        }
+
+        /// <summary>
+        /// One line per visible element that shows something (a name, a control, a text), indented by depth.
+        /// </summary>
+        private void Show(UIElement element, int nDepth)
+        {
+            if (element.GetVisibility() != Visibility.Visible)
+            {
+                return;
+            }
+            string line = Describe(element);
+            if (line != null)
+            {
+                Console.WriteLine(new string(' ', 2 * nDepth) + line);
+                nDepth++;
+            }
+            Selector selector = element as Selector;
+            if (selector == null)
+            {
+                foreach (UIElement child in Children(element))
+                {
+                    Show(child, nDepth);
+                }
+                return;
+            }
+            for (uint i = 0; i < selector.GetItems().Count(); i++)
+            {
+                BaseComponent item = selector.GetItems().Get(i);
+                string mark = "[" + i + "]" + (i == selector.GetSelectedIndex() ? "*" : " ");
+                if (item is UIElement)
+                {
+                    Console.WriteLine(new string(' ', 2 * nDepth) + mark + " " + Describe((UIElement)item));
+                    continue;
+                }
+                Console.WriteLine(new string(' ', 2 * nDepth) + mark + " " + DescribeItem(item));
+                foreach (UIElement child in Row(item))
+                {
+                    Show(child, nDepth + 1);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Type, name, text or content, "checked", "disabled"; null for an element that shows nothing of its own.
+        /// </summary>
+        private static string Describe(UIElement element)
+        {
+            FrameworkElement framework = element as FrameworkElement;
+            string name = framework != null ? framework.GetName() : string.Empty;
+            string text = null;
+            if (element is TextBlock)
+            {
+                text = ((TextBlock)element).GetText();
+            }
+            else if (element is TextBox)
+            {
+                text = ((TextBox)element).GetText();
+            }
+            else if (element is ContentControl && ((ContentControl)element).GetContent() != null)
+            {
+                text = ((ContentControl)element).GetContent().AsString();
+            }
+            bool bShows = name.Length > 0 || (element is Control && !(element is ScrollViewer)) || (element is TextBlock && text.Length > 0);
+            if (!bShows)
+            {
+                return null;
+            }
+            string line = element.GetType().Name;
+            if (name.Length > 0)
+            {
+                line += " " + name;
+            }
+            if (text != null)
+            {
+                line += " " + Quote(text);
+            }
+            if (element is ToggleButton && ((ToggleButton)element).GetIsChecked() == true)
+            {
+                line += " checked";
+            }
+            if (!element.GetIsEnabled())
+            {
+                line += " disabled";
+            }
+            return line;
+        }
+
+        /// <summary>
+        /// A data item's public properties (elements among them are shown below the item): Name="text" Number=1.
+        /// </summary>
+        private static string DescribeItem(BaseComponent item)
+        {
+            if (item.AsString() != null)
+            {
+                return Quote(item.AsString());
+            }
+            List<string> values = new List<string>();
+            foreach (PropertyInfo property in Properties(item))
+            {
+                object value = property.GetValue(item);
+                if (value is UIElement)
+                {
+                    continue;
+                }
+                string text = value is string ? Quote((string)value) : Convert.ToString(value, CultureInfo.InvariantCulture);
+                values.Add(property.Name + "=" + (value == null ? "null" : text));
+            }
+            return string.Join(" ", values);
+        }
+
+        private static string Quote(string text)
+        {
+            return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n") + "\"";
+        }
+    }
+}
