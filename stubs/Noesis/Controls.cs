@@ -128,7 +128,6 @@ namespace Noesis
     public class ScrollViewer : ContentControl
     {
         private PanningMode m_PanningMode;
-        private float m_HorizontalOffset;
         private float m_VerticalOffset;
 
         public void SetPanningMode(PanningMode mode)
@@ -136,9 +135,12 @@ namespace Noesis
             m_PanningMode = mode;
         }
 
+        /// <summary>
+        /// Nothing scrolls sideways here.
+        /// </summary>
         public float GetHorizontalOffset()
         {
-            return m_HorizontalOffset;
+            return 0f;
         }
 
         public float GetVerticalOffset()
@@ -337,12 +339,12 @@ namespace Noesis
 
         public TextBlock(string text)
         {
-            m_Text = text;
+            SetText(text);
         }
 
         public void SetText(string text)
         {
-            m_Text = text;
+            m_Text = text ?? string.Empty;
         }
 
         public string GetText()
@@ -388,8 +390,12 @@ namespace Noesis
         /// </summary>
         public event RoutedEventHandler TextChanged;
 
+        /// <summary>
+        /// Null is taken as the empty text.
+        /// </summary>
         public void SetText(string text)
         {
+            text = text ?? string.Empty;
             if (m_Text == text)
                 return;
             m_Text = text;

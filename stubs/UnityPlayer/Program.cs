@@ -20,6 +20,7 @@ namespace UnityPlayer
     ///   type NAME "TEXT" [N]         the same, quoted, for the N-th text box named NAME
     ///   show                         prints the visible elements
     ///   quit
+    /// A NAME with spaces is written in quotes.
     /// </summary>
     public class Player
     {
@@ -38,7 +39,7 @@ namespace UnityPlayer
         }
 
         /// <summary>
-        /// The program reads its command line (args) itself, from Environment.GetCommandLineArgs().
+        /// Starts the program, then runs the commands of standard input until quit or its end.
         /// </summary>
         public static void Main(string[] args)
         {
@@ -54,6 +55,7 @@ namespace UnityPlayer
         /// <summary>
         /// Builds the scene (main window object with the Noesis panel, MainWindow and Coroutiner; a main camera),
         /// calls Awake and Start and runs the first frames. Called again, it starts the program anew.
+        /// The program takes its command line from the process (Environment.GetCommandLineArgs), not from args.
         /// </summary>
         public void Start(string[] args)
         {
@@ -110,7 +112,9 @@ namespace UnityPlayer
 
         private void Run(string line)
         {
-            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            // a name with spaces (a file's delete button) is written in quotes
+            MatchCollection tokens = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)");
+            string[] words = tokens.Select(token => token.Groups[1].Success ? token.Groups[1].Value : token.Groups[2].Value).ToArray();
             if (words.Length == 0)
             {
                 return;
@@ -142,7 +146,7 @@ namespace UnityPlayer
                 case "type":
                     if (words.Length >= 2)
                     {
-                        Type(line);
+                        Type(words[1], line.Substring(tokens[1].Index + tokens[1].Length));
                         return;
                     }
                     break;
@@ -208,11 +212,12 @@ namespace UnityPlayer
             }
         }
 
-        private void Type(string line)
+        /// <summary>
+        /// The text is the rest of the line after one space; in quotes, a number may follow it.
+        /// </summary>
+        private void Type(string name, string rest)
         {
-            Match match = Regex.Match(line, "^\\s*type\\s+(\\S+) ?(.*)$");
-            string name = match.Groups[1].Value;
-            string text = match.Groups[2].Value;
+            string text = rest.StartsWith(" ") ? rest.Substring(1) : rest;
             int n = 1;
             Match quoted = Regex.Match(text, "^\"(.*)\"\\s*(\\d*)\\s*$");
             if (quoted.Success)
