@@ -115,6 +115,7 @@ public static UIOptionsWindow OpenDialog()
         }
 
         int iLanguageIndex = sdb.LanguageHasIndex(m_sCurrentLanguage);
+        LanguageComboBoxIndex = iLanguageIndex;
         m_LanguageComboBox.SetSelectedIndex( iLanguageIndex);
         m_OfferComboBox.RemoveAllItems();
         m_OfferComboBox.AddItems(offers);

@@ -146,6 +146,8 @@ public class MainWindow : MonoBehaviour
     public static void RemoveUIElement(UIElement oElement)
     {
         GetInstance().m_DialogLayer.GetChildren().Remove(oElement);
+        // a closed dialog leaves the main view changed below it: refresh annotations and statistics
+        GetInstance().SetAnnotationUpdateFlag(true);
     }
 
     public static Button CreateButton(string strName, string strContent, BaseButton.ClickDelegate oClickHandler, string strStyleKey)

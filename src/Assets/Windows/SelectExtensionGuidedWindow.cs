@@ -93,6 +93,7 @@ public class SelectExtensionGuidedWindow
         bottomPanel.SetVisibility(Visibility.Visible);
 
         m_OkButton              = m_UIListWindow.FindName("btnOK") as Button;
+        m_OkButton.SetContent(MainWindow.GetString("GlobalOKBtn"));
         m_OkButton.SetIsEnabled(false); // Disable ok-button in default
 
         if(!m_bChangeMode)
