@@ -59,7 +59,7 @@ namespace Noesis
 
         public void Remove(object item)
         {
-            int index = IndexOf(item);
+            int index = m_Items.IndexOf((BaseComponent)item);
             if (index >= 0)
                 RemoveAt((uint)index);
         }
@@ -70,14 +70,6 @@ namespace Noesis
                 OnAttach(component, false);
             m_Items.Clear();
             OnChanged();
-        }
-
-        public int IndexOf(object item)
-        {
-            string text = item as string;
-            if (text != null)
-                return m_Items.FindIndex(component => component.AsString() == text);
-            return m_Items.IndexOf(item as BaseComponent);
         }
 
         internal virtual void OnAttach(BaseComponent item, bool attached)
@@ -116,11 +108,7 @@ namespace Noesis
 
         internal override void OnAttach(BaseComponent item, bool attached)
         {
-            UIElement element = (UIElement)item;
-            if (attached)
-                element.m_Parent = m_Owner;
-            else if (element.m_Parent == m_Owner)
-                element.m_Parent = null;
+            ((UIElement)item).m_Parent = attached ? m_Owner : null;
         }
     }
 
@@ -133,11 +121,6 @@ namespace Noesis
             object value;
             m_Entries.TryGetValue(key, out value);
             return value as T;
-        }
-
-        public bool Contains(string key)
-        {
-            return m_Entries.ContainsKey(key);
         }
     }
 }

@@ -9,21 +9,20 @@ namespace Noesis
 {
     public class Control : FrameworkElement
     {
-        private Brush m_Background;
-        private Brush m_Foreground;
+        private SolidColorBrush m_Background;
+        private SolidColorBrush m_Foreground;
         private float m_FontSize;
         private FontWeight m_FontWeight;
-        private Thickness m_BorderThickness;
         private int m_TabIndex;
 
         public event MouseButtonEventHandler MouseDoubleClick;
 
-        public void SetBackground(Brush brush)
+        public void SetBackground(SolidColorBrush brush)
         {
             m_Background = brush;
         }
 
-        public void SetForeground(Brush brush)
+        public void SetForeground(SolidColorBrush brush)
         {
             m_Foreground = brush;
         }
@@ -36,11 +35,6 @@ namespace Noesis
         public void SetFontWeight(FontWeight weight)
         {
             m_FontWeight = weight;
-        }
-
-        public void SetBorderThickness(Thickness thickness)
-        {
-            m_BorderThickness = thickness;
         }
 
         public void SetTabIndex(int index)
@@ -69,13 +63,11 @@ namespace Noesis
         /// </summary>
         public void SetContent(object content)
         {
-            UIElement old = m_Content as UIElement;
-            if (old != null && old.m_Parent == this)
-                old.m_Parent = null;
+            if (m_Content is UIElement)
+                ((UIElement)m_Content).m_Parent = null;
             m_Content = BaseComponent.Box(content);
-            UIElement element = m_Content as UIElement;
-            if (element != null)
-                element.m_Parent = this;
+            if (m_Content is UIElement)
+                ((UIElement)m_Content).m_Parent = this;
         }
 
         public BaseComponent GetContent()
@@ -85,10 +77,7 @@ namespace Noesis
 
         internal override List<Visual> GetVisualChildren()
         {
-            List<Visual> children = new List<Visual>();
-            if (m_Content is UIElement)
-                children.Add((UIElement)m_Content);
-            return children;
+            return m_Content is UIElement ? new List<Visual> { (UIElement)m_Content } : new List<Visual>();
         }
     }
 
@@ -98,18 +87,11 @@ namespace Noesis
     /// </summary>
     public class UserControl : ContentControl
     {
-        internal Dictionary<string, FrameworkElement> m_ViewScope;
-
         public UserControl()
         {
             UserControlSourceAttribute source = GetType().GetCustomAttribute<UserControlSourceAttribute>(false);
             if (source != null)
                 XamlReader.LoadView(this, Path.Combine(AppContext.BaseDirectory, source.Path));
-        }
-
-        internal override Dictionary<string, FrameworkElement> GetNameScope()
-        {
-            return m_ViewScope != null ? m_ViewScope : base.GetNameScope();
         }
     }
 
@@ -117,11 +99,7 @@ namespace Noesis
     {
     }
 
-    public class ListBoxItem : ContentControl
-    {
-    }
-
-    public class ComboBoxItem : ListBoxItem
+    public class ComboBoxItem : ContentControl
     {
     }
 
@@ -221,19 +199,9 @@ namespace Noesis
     {
     }
 
-    public class RadioButton : ToggleButton
-    {
-        internal override void OnClick()
-        {
-            SetIsChecked(true);
-            base.OnClick();
-        }
-    }
-
     public class Panel : FrameworkElement
     {
         private UIElementCollection m_Children;
-        private Brush m_Background;
 
         public Panel()
         {
@@ -243,11 +211,6 @@ namespace Noesis
         public UIElementCollection GetChildren()
         {
             return m_Children;
-        }
-
-        public void SetBackground(Brush brush)
-        {
-            m_Background = brush;
         }
 
         internal override List<Visual> GetVisualChildren()
@@ -264,18 +227,9 @@ namespace Noesis
         {
             m_Orientation = orientation;
         }
-
-        public Orientation GetOrientation()
-        {
-            return m_Orientation;
-        }
     }
 
     public class Grid : Panel
-    {
-    }
-
-    public class Canvas : Panel
     {
     }
 
@@ -283,16 +237,11 @@ namespace Noesis
     {
         private UIElement m_Child;
         private Thickness m_BorderThickness;
-        private Brush m_BorderBrush;
-        private Brush m_Background;
 
         public void SetChild(UIElement child)
         {
-            if (m_Child != null && m_Child.m_Parent == this)
-                m_Child.m_Parent = null;
             m_Child = child;
-            if (child != null)
-                child.m_Parent = this;
+            child.m_Parent = this;
         }
 
         public UIElement GetChild()
@@ -305,22 +254,9 @@ namespace Noesis
             m_BorderThickness = thickness;
         }
 
-        public void SetBorderBrush(Brush brush)
-        {
-            m_BorderBrush = brush;
-        }
-
-        public void SetBackground(Brush brush)
-        {
-            m_Background = brush;
-        }
-
         internal override List<Visual> GetVisualChildren()
         {
-            List<Visual> children = new List<Visual>();
-            if (m_Child != null)
-                children.Add(m_Child);
-            return children;
+            return m_Child != null ? new List<Visual> { m_Child } : new List<Visual>();
         }
     }
 
@@ -331,7 +267,7 @@ namespace Noesis
         private TextAlignment m_TextAlignment;
         private float m_FontSize;
         private FontWeight m_FontWeight;
-        private Brush m_Foreground;
+        private SolidColorBrush m_Foreground;
 
         public TextBlock()
         {
@@ -372,7 +308,7 @@ namespace Noesis
             m_FontWeight = weight;
         }
 
-        public void SetForeground(Brush brush)
+        public void SetForeground(SolidColorBrush brush)
         {
             m_Foreground = brush;
         }
@@ -426,17 +362,12 @@ namespace Noesis
 
     public class Image : FrameworkElement
     {
-        private ImageSource m_Source;
+        private TextureSource m_Source;
         private Stretch m_Stretch;
 
-        public void SetSource(ImageSource source)
+        public void SetSource(TextureSource source)
         {
             m_Source = source;
-        }
-
-        public ImageSource GetSource()
-        {
-            return m_Source;
         }
 
         public void SetStretch(Stretch stretch)
@@ -445,11 +376,20 @@ namespace Noesis
         }
     }
 
-    public class ItemsControl : Control
+    /// <summary>
+    /// The items of a list or combo box and the selected one.
+    /// </summary>
+    public class Selector : Control
     {
         private ItemCollection m_Items;
+        private BaseComponent m_SelectedItem;
 
-        public ItemsControl()
+        /// <summary>
+        /// Raised whenever the selection changes, by the user, by code, or because the selected item left the items.
+        /// </summary>
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        public Selector()
         {
             SetItems(new ItemCollection());
         }
@@ -467,37 +407,14 @@ namespace Noesis
             SetItems(source != null ? new ItemCollection(source) : new ItemCollection());
         }
 
-        private void SetItems(ItemCollection items)
-        {
-            if (m_Items != null)
-                m_Items.m_Store.m_Changed -= OnItemsChanged;
-            m_Items = items;
-            m_Items.m_Store.m_Changed += OnItemsChanged;
-            OnItemsChanged();
-        }
-
-        internal virtual void OnItemsChanged()
-        {
-        }
-    }
-
-    public class Selector : ItemsControl
-    {
-        private BaseComponent m_SelectedItem;
-
-        /// <summary>
-        /// Raised whenever the selection changes, by the user, by code, or because the selected item left the items.
-        /// </summary>
-        public event SelectionChangedEventHandler SelectionChanged;
-
         public int GetSelectedIndex()
         {
-            return m_SelectedItem != null ? GetItems().m_Items.IndexOf(m_SelectedItem) : -1;
+            return m_Items.m_Items.IndexOf(m_SelectedItem);
         }
 
         public void SetSelectedIndex(int index)
         {
-            List<BaseComponent> items = GetItems().m_Items;
+            List<BaseComponent> items = m_Items.m_Items;
             Select(index >= 0 && index < items.Count ? items[index] : null);
         }
 
@@ -508,7 +425,22 @@ namespace Noesis
 
         public void SetSelectedItem(BaseComponent item)
         {
-            Select(GetItems().m_Items.Contains(item) ? item : null);
+            Select(m_Items.m_Items.Contains(item) ? item : null);
+        }
+
+        private void SetItems(ItemCollection items)
+        {
+            if (m_Items != null)
+                m_Items.m_Store.m_Changed -= OnItemsChanged;
+            m_Items = items;
+            m_Items.m_Store.m_Changed += OnItemsChanged;
+            OnItemsChanged();
+        }
+
+        private void OnItemsChanged()
+        {
+            if (!m_Items.m_Items.Contains(m_SelectedItem))
+                Select(null);
         }
 
         private void Select(BaseComponent item)
@@ -518,12 +450,6 @@ namespace Noesis
             m_SelectedItem = item;
             if (SelectionChanged != null)
                 SelectionChanged(this, new SelectionChangedEventArgs());
-        }
-
-        internal override void OnItemsChanged()
-        {
-            if (m_SelectedItem != null && !GetItems().m_Items.Contains(m_SelectedItem))
-                Select(null);
         }
     }
 
@@ -573,11 +499,6 @@ namespace Noesis
         public void SetIsDropDownOpen(bool open)
         {
             m_DropDown.SetIsChecked(open);
-        }
-
-        public bool GetIsDropDownOpen()
-        {
-            return m_DropDown.GetIsChecked() == true;
         }
 
         internal override List<Visual> GetVisualChildren()

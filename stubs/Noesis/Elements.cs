@@ -54,11 +54,7 @@ namespace Noesis
         }
     }
 
-    public class DependencyObject : BaseComponent
-    {
-    }
-
-    public class Visual : DependencyObject
+    public class Visual : BaseComponent
     {
         internal Visual m_Parent;
 
@@ -73,9 +69,12 @@ namespace Noesis
         private Visibility m_Visibility = Visibility.Visible;
         private bool m_bEnabled = true;
 
-        public event MouseButtonEventHandler MouseLeftButtonDown;
-        public event MouseButtonEventHandler MouseLeftButtonUp;
-        public event MouseEventHandler MouseMove;
+        /// <summary>
+        /// Never raised: the player's mouse only clicks.
+        /// </summary>
+        public event MouseButtonEventHandler MouseLeftButtonDown { add { } remove { } }
+        public event MouseButtonEventHandler MouseLeftButtonUp { add { } remove { } }
+        public event MouseEventHandler MouseMove { add { } remove { } }
 
         public void SetVisibility(Visibility visibility)
         {
@@ -100,9 +99,8 @@ namespace Noesis
         /// <summary>
         /// There is no keyboard focus to move here.
         /// </summary>
-        public bool Focus()
+        public void Focus()
         {
-            return true;
         }
 
         /// <summary>
@@ -119,16 +117,14 @@ namespace Noesis
         private string m_Name = string.Empty;
         private float m_Width = float.NaN;
         private float m_Height = float.NaN;
-        private Thickness m_Margin = new Thickness(0f);
-        private HorizontalAlignment m_HorizontalAlignment = HorizontalAlignment.Stretch;
-        private VerticalAlignment m_VerticalAlignment = VerticalAlignment.Stretch;
+        private Thickness m_Margin;
+        private HorizontalAlignment m_HorizontalAlignment;
+        private VerticalAlignment m_VerticalAlignment;
         private Style m_Style;
-        private object m_Tag;
-        private BaseComponent m_DataContext;
         internal ResourceDictionary m_Resources;
 
         /// <summary>
-        /// The names of the XAML file this element was loaded from (null for elements made in code).
+        /// The names of the XAML file this element was loaded from, or of a user control's view (null for elements made in code).
         /// </summary>
         internal Dictionary<string, FrameworkElement> m_NameScope;
 
@@ -149,7 +145,7 @@ namespace Noesis
         /// <summary>
         /// An element made in code searches the namescope of the nearest ancestor that has one.
         /// </summary>
-        internal virtual Dictionary<string, FrameworkElement> GetNameScope()
+        private Dictionary<string, FrameworkElement> GetNameScope()
         {
             if (m_NameScope != null)
                 return m_NameScope;
@@ -177,19 +173,9 @@ namespace Noesis
             m_Width = width;
         }
 
-        public float GetWidth()
-        {
-            return m_Width;
-        }
-
         public void SetHeight(float height)
         {
             m_Height = height;
-        }
-
-        public float GetHeight()
-        {
-            return m_Height;
         }
 
         /// <summary>
@@ -210,11 +196,6 @@ namespace Noesis
             m_Margin = margin;
         }
 
-        public Thickness GetMargin()
-        {
-            return m_Margin;
-        }
-
         public void SetHorizontalAlignment(HorizontalAlignment alignment)
         {
             m_HorizontalAlignment = alignment;
@@ -232,24 +213,7 @@ namespace Noesis
 
         public ResourceDictionary GetResources()
         {
-            if (m_Resources == null)
-                m_Resources = new ResourceDictionary();
             return m_Resources;
-        }
-
-        public void SetTag(object tag)
-        {
-            m_Tag = tag;
-        }
-
-        public object GetTag()
-        {
-            return m_Tag;
-        }
-
-        public void SetDataContext(BaseComponent dataContext)
-        {
-            m_DataContext = dataContext;
         }
     }
 
@@ -258,16 +222,6 @@ namespace Noesis
         public static Visual GetChild(Visual reference, uint index)
         {
             return reference.GetVisualChildren()[(int)index];
-        }
-
-        public static int GetChildrenCount(Visual reference)
-        {
-            return reference.GetVisualChildren().Count;
-        }
-
-        public static Visual GetParent(Visual reference)
-        {
-            return reference.m_Parent;
         }
     }
 }

@@ -5,14 +5,14 @@ using System.Globalization;
 namespace Noesis
 {
     public enum Visibility { Visible, Hidden, Collapsed }
-    public enum HorizontalAlignment { Left, Center, Right, Stretch }
-    public enum VerticalAlignment { Top, Center, Bottom, Stretch }
+    public enum HorizontalAlignment { Left, Center }
+    public enum VerticalAlignment { Top, Center }
     public enum Orientation { Horizontal, Vertical }
     public enum TextWrapping { NoWrap, Wrap }
-    public enum TextAlignment { Left, Right, Center, Justify }
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
-    public enum SelectionMode { Single, Multiple, Extended }
-    public enum PanningMode { None, HorizontalOnly, VerticalOnly, Both, HorizontalFirst, VerticalFirst }
+    public enum TextAlignment { Justify }
+    public enum Stretch { None, Fill }
+    public enum SelectionMode { Single }
+    public enum PanningMode { VerticalFirst }
     public enum FontWeight { Normal, Bold, ExtraBold }
 
     public class Thickness
@@ -51,26 +51,21 @@ namespace Noesis
         }
 
         /// <summary>
-        /// Reads "#RRGGBB", "#AARRGGBB" or one of the named colors the program uses.
+        /// Reads "#RRGGBB" or one of the named colors the program uses.
         /// </summary>
         public static Color Parse(string text)
         {
-            switch (text.ToLowerInvariant())
+            switch (text)
             {
                 case "transparent": return new Color(1f, 1f, 1f, 0f);
                 case "lightblue": return Parse("#ADD8E6");
             }
-            uint value = uint.Parse(text.TrimStart('#'), NumberStyles.HexNumber);
-            float a = text.Length > 7 ? (value >> 24) / 255f : 1f;
-            return new Color(((value >> 16) & 0xFF) / 255f, ((value >> 8) & 0xFF) / 255f, (value & 0xFF) / 255f, a);
+            uint value = uint.Parse(text.Substring(1), NumberStyles.HexNumber);
+            return new Color((value >> 16) / 255f, ((value >> 8) & 0xFF) / 255f, (value & 0xFF) / 255f);
         }
     }
 
-    public class Brush : BaseComponent
-    {
-    }
-
-    public class SolidColorBrush : Brush
+    public class SolidColorBrush : BaseComponent
     {
         private Color m_Color;
 
@@ -87,11 +82,7 @@ namespace Noesis
     {
     }
 
-    public class ImageSource : BaseComponent
-    {
-    }
-
-    public class TextureSource : ImageSource
+    public class TextureSource : BaseComponent
     {
         private UnityEngine.Texture2D m_Texture;
 

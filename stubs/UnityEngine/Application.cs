@@ -45,7 +45,6 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static Dictionary<string, string> m_Prefs;
-        private static string m_sFile;
 
         public static string GetString(string key, string defaultValue = "")
         {
@@ -58,30 +57,28 @@ namespace UnityEngine
             GetPrefs()[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return GetPrefs().ContainsKey(key);
-        }
-
         public static void Save()
         {
-            new XElement("PlayerPrefs", GetPrefs().Select(pref => new XElement("pref", new XAttribute("key", pref.Key), pref.Value))).Save(m_sFile);
+            new XElement("PlayerPrefs", GetPrefs().Select(pref => new XElement("pref", new XAttribute("key", pref.Key), pref.Value))).Save(GetFile());
         }
 
+        /// <summary>
+        /// The prefs are read again from the file on their next use.
+        /// </summary>
         internal static void Forget()
         {
             m_Prefs = null;
-            m_sFile = null;
+        }
+
+        private static string GetFile()
+        {
+            return Path.Combine(Application.persistentDataPath, "PlayerPrefs.xml");
         }
 
         private static Dictionary<string, string> GetPrefs()
         {
-            string sFile = Path.Combine(Application.persistentDataPath, "PlayerPrefs.xml");
-            if (sFile != m_sFile)
-            {
-                m_sFile = sFile;
-                m_Prefs = File.Exists(sFile) ? XElement.Load(sFile).Elements("pref").ToDictionary(pref => (string)pref.Attribute("key"), pref => pref.Value) : new Dictionary<string, string>();
-            }
+            if (m_Prefs == null)
+                m_Prefs = File.Exists(GetFile()) ? XElement.Load(GetFile()).Elements("pref").ToDictionary(pref => (string)pref.Attribute("key"), pref => pref.Value) : new Dictionary<string, string>();
             return m_Prefs;
         }
     }
@@ -93,11 +90,6 @@ namespace UnityEngine
             Console.Error.WriteLine(message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.Error.WriteLine("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Console.Error.WriteLine("Error: " + message);
@@ -106,11 +98,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width
-        {
-            get { return 2048; }
-        }
-
         public static int height
         {
             get { return 1536; }

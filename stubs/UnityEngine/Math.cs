@@ -42,7 +42,6 @@ namespace UnityEngine
     {
         public float x;
         public float y;
-        public float z;
     }
 
     public struct Rect
@@ -66,6 +65,5 @@ namespace UnityEngine
         public float r;
         public float g;
         public float b;
-        public float a;
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the UnityEngine API: objects, game objects, components, behaviours and coroutines.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +7,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
-
         public static void Destroy(Object obj)
         {
             obj.Release();
@@ -22,56 +19,25 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
-        private List<Component> m_Components = new List<Component>();
+        internal List<Component> m_Components = new List<Component>();
 
-        public GameObject()
+        public T AddComponent<T>() where T : Component, new()
         {
-        }
-
-        public GameObject(string name)
-        {
-            this.name = name;
-        }
-
-        public T AddComponent<T>() where T : Component
-        {
-            T component = (T)Activator.CreateInstance(typeof(T), true);
-            component.gameObject = this;
+            T component = new T();
+            component.m_GameObject = this;
             m_Components.Add(component);
             PlayerLoop.m_Components.Add(component);
             return component;
-        }
-
-        public T GetComponent<T>()
-        {
-            return m_Components.OfType<T>().FirstOrDefault();
-        }
-
-        internal override void Release()
-        {
-            foreach (Component component in m_Components.ToArray())
-                component.Release();
-        }
-
-        internal void Remove(Component component)
-        {
-            m_Components.Remove(component);
         }
     }
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        internal GameObject m_GameObject;
 
         public T GetComponent<T>()
         {
-            return gameObject.GetComponent<T>();
-        }
-
-        internal override void Release()
-        {
-            gameObject.Remove(this);
-            PlayerLoop.m_Components.Remove(this);
+            return m_GameObject.m_Components.OfType<T>().FirstOrDefault();
         }
     }
 
@@ -83,18 +49,14 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
     /// <summary>
     /// Resumes the waiting coroutine on the next frame (nothing is drawn between frames here).
     /// </summary>
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         private IEnumerator m_Routine;
         private bool m_bDone;

@@ -36,7 +36,7 @@ namespace UnityEngine
             Call("Update");
             foreach (Coroutine coroutine in m_Coroutines.ToArray())
             {
-                if (!coroutine.IsDone() && !coroutine.IsWaiting())
+                if (!coroutine.IsWaiting())
                     coroutine.Step();
             }
             m_Coroutines.RemoveAll(coroutine => coroutine.IsDone());
@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static bool IsIdle()
         {
-            return m_Coroutines.TrueForAll(coroutine => coroutine.IsDone());
+            return m_Coroutines.Count == 0;
         }
 
         /// <summary>
@@ -54,7 +54,6 @@ namespace UnityEngine
         {
             m_Components.Clear();
             m_Coroutines.Clear();
-            RenderTexture.active = null;
             PlayerPrefs.Forget();
         }
 
@@ -74,15 +73,9 @@ namespace UnityEngine
         {
             foreach (Component component in m_Components.ToArray())
             {
-                for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-                {
-                    MethodInfo method = type.GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                    if (method != null)
-                    {
-                        method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
-                        break;
-                    }
-                }
+                MethodInfo method = component.GetType().GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (method != null)
+                    method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
         }
     }

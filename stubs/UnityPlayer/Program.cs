@@ -16,11 +16,11 @@ namespace UnityPlayer
     ///   click NAME [N]               the N-th (from 1) visible element named NAME is clicked
     ///   select NAME INDEX [N]        item INDEX (from 0) of a list or combo box is chosen
     ///   doubleclick NAME INDEX [N]   the item is chosen and double-clicked
-    ///   type NAME TEXT               the text box's text becomes TEXT (the rest of the line, may be empty);
-    ///   type NAME "TEXT" [N]         the same, quoted, for the N-th text box named NAME
+    ///   type NAME TEXT [N]           the text box's text becomes TEXT, the words after NAME joined by one space (none:
+    ///                                the empty text); a last word that is a whole number, after a word of text, is N
     ///   show                         prints the visible elements
     ///   quit
-    /// A NAME with spaces is written in quotes.
+    /// A word with spaces is written in quotes: a NAME with spaces, or a whole TEXT ("a  b", "TM3 16").
     /// </summary>
     public class Player
     {
@@ -33,7 +33,7 @@ namespace UnityPlayer
         /// </summary>
         private class Node
         {
-            public UIElement Element;
+            public FrameworkElement Element;
             public bool Visible;
             public bool Enabled;
         }
@@ -44,7 +44,7 @@ namespace UnityPlayer
         public static void Main(string[] args)
         {
             Player player = new Player();
-            player.Start(args);
+            player.Start();
             string sLine;
             while ((sLine = Console.ReadLine()) != null && sLine.Trim() != "quit")
             {
@@ -55,17 +55,17 @@ namespace UnityPlayer
         /// <summary>
         /// Builds the scene (main window object with the Noesis panel, MainWindow and Coroutiner; a main camera),
         /// calls Awake and Start and runs the first frames. Called again, it starts the program anew.
-        /// The program takes its command line from the process (Environment.GetCommandLineArgs), not from args.
+        /// The program takes its command line (args of Main) from the process: Environment.GetCommandLineArgs.
         /// </summary>
-        public void Start(string[] args)
+        public void Start()
         {
             PlayerLoop.Reset();
-            GameObject main = new GameObject("MainWindow");
+            GameObject main = new GameObject();
             m_Panel = main.AddComponent<NoesisGUIPanel>();
             m_Panel._xamlFile = "Assets/Noesis/Xaml/MainWindow.xaml";
             main.AddComponent<MainWindow>();
             main.AddComponent<Coroutiner>();
-            new GameObject("Main Camera").AddComponent<Camera>();
+            new GameObject().AddComponent<Camera>();
             PlayerLoop.Awake();
             PlayerLoop.Start();
             RunFrames();
@@ -112,9 +112,7 @@ namespace UnityPlayer
 
         private void Run(string line)
         {
-            // a name with spaces (a file's delete button) is written in quotes
-            MatchCollection tokens = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)");
-            string[] words = tokens.Select(token => token.Groups[1].Success ? token.Groups[1].Value : token.Groups[2].Value).ToArray();
+            string[] words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(token => token.Groups[1].Success ? token.Groups[1].Value : token.Groups[2].Value).ToArray();
             if (words.Length == 0)
             {
                 return;
@@ -125,8 +123,6 @@ namespace UnityPlayer
             {
                 case "show":
                     Show(m_Panel.GetContent(), 0);
-                    return;
-                case "quit":
                     return;
                 case "click":
                     if ((words.Length == 2 || words.Length == 3) && bNumbers)
@@ -146,12 +142,13 @@ namespace UnityPlayer
                 case "type":
                     if (words.Length >= 2)
                     {
-                        Type(words[1], line.Substring(tokens[1].Index + tokens[1].Length));
+                        int nText = words.Length > 3 && int.TryParse(words[words.Length - 1], out nNumber) ? words.Length - 3 : words.Length - 2;
+                        Type(words[1], string.Join(" ", words, 2, nText), Number(words, 2 + nText));
                         return;
                     }
                     break;
             }
-            Console.WriteLine("usage: click NAME [N] | select NAME INDEX [N] | doubleclick NAME INDEX [N] | type NAME TEXT | type NAME \"TEXT\" [N] | show | quit");
+            Console.WriteLine("usage: click NAME [N] | select NAME INDEX [N] | doubleclick NAME INDEX [N] | type NAME TEXT [N] | show | quit");
         }
 
         private static int Number(string[] words, int nIndex)
@@ -161,18 +158,11 @@ namespace UnityPlayer
 
         private void Click(string name, int n)
         {
-            UIElement element = Target("click", name, n);
-            if (element == null)
+            BaseButton button = Target<BaseButton>("click", name, n, "nothing to click");
+            if (button != null)
             {
-                return;
+                button.OnClick();
             }
-            BaseButton button = element as BaseButton;
-            if (button == null)
-            {
-                Console.WriteLine("click: " + name + " is a " + element.GetType().Name + ", nothing to click");
-                return;
-            }
-            button.OnClick();
         }
 
         /// <summary>
@@ -180,15 +170,9 @@ namespace UnityPlayer
         /// </summary>
         private void Select(string command, string name, int nItem, int n)
         {
-            UIElement element = Target(command, name, n);
-            if (element == null)
-            {
-                return;
-            }
-            Selector selector = element as Selector;
+            Selector selector = Target<Selector>(command, name, n, "not a list");
             if (selector == null)
             {
-                Console.WriteLine(command + ": " + name + " is a " + element.GetType().Name + ", not a list");
                 return;
             }
             if (nItem < 0 || nItem >= selector.GetItems().Count())
@@ -212,41 +196,23 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>
-        /// The text is the rest of the line after one space; in quotes, a number may follow it.
-        /// </summary>
-        private void Type(string name, string rest)
+        private void Type(string name, string text, int n)
         {
-            string text = rest.StartsWith(" ") ? rest.Substring(1) : rest;
-            int n = 1;
-            Match quoted = Regex.Match(text, "^\"(.*)\"\\s*(\\d*)\\s*$");
-            if (quoted.Success)
+            TextBox textBox = Target<TextBox>("type", name, n, "not a text box");
+            if (textBox != null)
             {
-                text = quoted.Groups[1].Value;
-                n = quoted.Groups[2].Value.Length > 0 ? int.Parse(quoted.Groups[2].Value) : 1;
+                textBox.SetText(text);
             }
-            UIElement element = Target("type", name, n);
-            if (element == null)
-            {
-                return;
-            }
-            TextBox textBox = element as TextBox;
-            if (textBox == null)
-            {
-                Console.WriteLine("type: " + name + " is a " + element.GetType().Name + ", not a text box");
-                return;
-            }
-            textBox.SetText(text);
         }
 
         /// <summary>
-        /// The n-th visible element named so, if it takes input; else prints why not.
+        /// The n-th visible element named so, if it takes input and is of the kind the command needs; else prints why not.
         /// </summary>
-        private UIElement Target(string command, string name, int n)
+        private T Target<T>(string command, string name, int n, string sOtherKind) where T : FrameworkElement
         {
             List<Node> named = new List<Node>();
             Walk(m_Panel.GetContent(), true, true, named);
-            named.RemoveAll(node => !(node.Element is FrameworkElement) || ((FrameworkElement)node.Element).GetName() != name);
+            named.RemoveAll(node => node.Element.GetName() != name);
             List<Node> visible = named.Where(node => node.Visible).ToList();
             if (named.Count == 0)
             {
@@ -264,9 +230,13 @@ namespace UnityPlayer
             {
                 Console.WriteLine(command + ": " + name + " is disabled");
             }
+            else if (!(visible[n - 1].Element is T))
+            {
+                Console.WriteLine(command + ": " + name + " is a " + visible[n - 1].Element.GetType().Name + ", " + sOtherKind);
+            }
             else
             {
-                return visible[n - 1].Element;
+                return (T)visible[n - 1].Element;
             }
             return null;
         }
@@ -274,53 +244,48 @@ namespace UnityPlayer
         /// <summary>
         /// Every element of the screen in order; a list's rows hold its items (and their buttons) instead of its template.
         /// </summary>
-        private void Walk(UIElement element, bool bVisible, bool bEnabled, List<Node> nodes)
+        private void Walk(FrameworkElement element, bool bVisible, bool bEnabled, List<Node> nodes)
         {
             bVisible = bVisible && element.GetVisibility() == Visibility.Visible;
             bEnabled = bEnabled && element.GetIsEnabled();
             nodes.Add(new Node { Element = element, Visible = bVisible, Enabled = bEnabled });
-            foreach (UIElement child in Children(element))
+            foreach (FrameworkElement child in Children(element))
             {
                 Walk(child, bVisible, bEnabled, nodes);
             }
         }
 
-        private static IEnumerable<UIElement> Children(UIElement element)
+        private static IEnumerable<FrameworkElement> Children(FrameworkElement element)
         {
             Selector selector = element as Selector;
             if (selector == null)
             {
-                return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => (UIElement)VisualTreeHelper.GetChild(element, (uint)i));
+                return element.GetVisualChildren().Cast<FrameworkElement>();
             }
-            List<UIElement> children = new List<UIElement>();
-            for (uint i = 0; i < selector.GetItems().Count(); i++)
-            {
-                children.AddRange(Row(selector.GetItems().Get(i)));
-            }
-            return children;
+            return selector.GetItems().m_Items.SelectMany(Row);
         }
 
         /// <summary>
         /// An item that is an element shows itself; a data item shows its properties, its element properties below.
         /// </summary>
-        private static IEnumerable<UIElement> Row(BaseComponent item)
+        private static IEnumerable<FrameworkElement> Row(BaseComponent item)
         {
-            if (item is UIElement)
+            if (item is FrameworkElement)
             {
-                return new[] { (UIElement)item };
+                return new[] { (FrameworkElement)item };
             }
-            return Properties(item).Select(p => p.GetValue(item)).OfType<UIElement>();
+            return Properties(item).Select(p => p.GetValue(item)).OfType<FrameworkElement>();
         }
 
         private static IEnumerable<PropertyInfo> Properties(BaseComponent item)
         {
-            return item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0);
+            return item.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
         }
 
         /// <summary>
         /// One line per visible element that shows something (a name, a control, a text), indented by depth.
         /// </summary>
-        private void Show(UIElement element, int nDepth)
+        private void Show(FrameworkElement element, int nDepth)
         {
             if (element.GetVisibility() != Visibility.Visible)
             {
@@ -335,7 +300,7 @@ namespace UnityPlayer
             Selector selector = element as Selector;
             if (selector == null)
             {
-                foreach (UIElement child in Children(element))
+                foreach (FrameworkElement child in Children(element))
                 {
                     Show(child, nDepth);
                 }
@@ -345,13 +310,13 @@ namespace UnityPlayer
             {
                 BaseComponent item = selector.GetItems().Get(i);
                 string mark = "[" + i + "]" + (i == selector.GetSelectedIndex() ? "*" : " ");
-                if (item is UIElement)
+                if (item is FrameworkElement)
                 {
-                    Console.WriteLine(new string(' ', 2 * nDepth) + mark + " " + Describe((UIElement)item));
+                    Console.WriteLine(new string(' ', 2 * nDepth) + mark + " " + Describe((FrameworkElement)item));
                     continue;
                 }
                 Console.WriteLine(new string(' ', 2 * nDepth) + mark + " " + DescribeItem(item));
-                foreach (UIElement child in Row(item))
+                foreach (FrameworkElement child in Row(item))
                 {
                     Show(child, nDepth + 1);
                 }
@@ -361,10 +326,9 @@ namespace UnityPlayer
         /// <summary>
         /// Type, name, text or content, "checked", "disabled"; null for an element that shows nothing of its own.
         /// </summary>
-        private static string Describe(UIElement element)
+        private static string Describe(FrameworkElement element)
         {
-            FrameworkElement framework = element as FrameworkElement;
-            string name = framework != null ? framework.GetName() : string.Empty;
+            string name = element.GetName();
             string text = null;
             if (element is TextBlock)
             {
@@ -416,7 +380,7 @@ namespace UnityPlayer
             foreach (PropertyInfo property in Properties(item))
             {
                 object value = property.GetValue(item);
-                if (value is UIElement)
+                if (value is FrameworkElement)
                 {
                     continue;
                 }

@@ -17,7 +17,7 @@ public sealed class App
     {
         DataPath = dataPath ?? Directory.CreateTempSubdirectory("configurator").FullName;
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
-        m_Player.Start(new string[0]);
+        m_Player.Start();
     }
 
     /// <summary>Runs the commands, one a line; returns what they printed. A program exception fails the test.</summary>

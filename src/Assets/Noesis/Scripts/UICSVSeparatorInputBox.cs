@@ -5,7 +5,6 @@ namespace Noesis
     {
         private TextBox m_TextBox;
         private Button m_ResetButton;
-        private BaseButton.ClickDelegate m_ResetCallback;
 
         public UICSVSeparatorInputBox()
         {
@@ -30,9 +29,7 @@ namespace Noesis
 
         public void SetResetButtonCallback(BaseButton.ClickDelegate callback)
         {
-            m_ResetButton.Click -= m_ResetCallback;
-            m_ResetCallback = callback;
-            m_ResetButton.Click += m_ResetCallback;
+            m_ResetButton.Click += callback;
         }
 
         public void SetResetButtonString(string strName)

@@ -5,11 +5,15 @@ namespace Noesis
     [UserControlSource("Assets/Noesis/Xaml/UIComboboxInput.xaml")]
     public class UIComboboxInput : UserControl
     {
-        private ComboBox m_ComboBox;
+        protected ComboBox m_ComboBox;
 
-        public UIComboboxInput()
+        public UIComboboxInput() : this("cmbInput")
         {
-            m_ComboBox = FindName<ComboBox>("cmbInput");
+        }
+
+        protected UIComboboxInput(string strComboBoxName)
+        {
+            m_ComboBox = FindName<ComboBox>(strComboBoxName);
         }
 
         public void SetDescription(string strDescription)

@@ -40,13 +40,5 @@ namespace Noesis
         {
             m_Button.SetIsEnabled(bEnabled);
         }
-
-        /// <summary>
-        /// Width of the part's graphic and the button margins around it
-        /// </summary>
-        public new float GetActualWidth()
-        {
-            return FindName<Image>("Image").GetActualWidth() + 20;
-        }
     }
 }
