@@ -49,8 +49,10 @@ public class AddConfigurationTests
     public void WizardInsertsControllerCartridgeAndModulesOfTheChosenFamily()
     {
         App app = new App();
+        // Back leads from page 1 to the start of "Add configuration"
+        Assert.Contains("WindowTitle \"Add configuration\"", app.Do("click btnAddConfig", "click ButtonAssistant 6", "click btnBack", "show"));
         // 20 digital inputs, 2 analog current outputs, one Ethernet port, SoMachine Basic
-        app.Do("click btnAddConfig", "click ButtonAssistant 6", "type txtValue \"20\" 1", "click btnPlus 9",
+        app.Do("click ButtonAssistant 6", "type txtValue 20 1", "click btnPlus 9",
             "click btnPlus 9", "select cmbInput 1 1", "select cmbInput 1 9");
 
         // Profibus is not to be had with SoMachine Basic
@@ -58,7 +60,9 @@ public class AddConfigurationTests
         Assert.Contains("TextBlock txtInfo \"No controller meets this combination.\"", impossible);
         Assert.Contains("Button btnOK \"Next\" disabled", impossible);
 
-        string families = app.Do("select cmbInput 0 4", "click btnOK", "show");
+        // Back leads from the families to page 1 as it was
+        Assert.Contains("Button btnOK \"Next\"\n", app.Do("select cmbInput 0 4", "click btnOK", "click btnBack", "show").ReplaceLineEndings("\n"));
+        string families = app.Do("click btnOK", "show");
         Assert.Contains("Requirements wizard: controller family", families);
         Assert.Equal(new[] { "Modicon M221", "Modicon M221 Book" },
             Regex.Matches(families, "GroupName \"(.*)\"").Select(match => match.Groups[1].Value));

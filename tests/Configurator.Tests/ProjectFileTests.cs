@@ -48,9 +48,11 @@ public class ProjectFileTests
         app.Do("click btnOK", "click btnButton2");
         Assert.Contains("TM221C16T<", File.ReadAllText(file));
 
+        // a name past U+0400 shows in the list's second line style
+        app.Do("click btnSave", "type txtField 项目", "click btnOK");
         string list = app.Do("click btnSave", "click first.msx", "click btnButton2", "show");
         Assert.False(File.Exists(file));
-        Assert.Matches("ListView FileList\\r?\\n\\s*TextBlock lblDescription", list);
+        Assert.Matches("ListView FileList\\r?\\n\\s*\\[0\\]  File=\"项目.msx\" VisibilityNormal=\"Collapsed\" VisibilityUnicode=\"Visible\"\\r?\\n\\s*Button 项目.msx \"Delete\"\\r?\\n\\s*TextBlock lblDescription", list);
     }
 
     [Fact]
