@@ -7,13 +7,6 @@ namespace Configurator.Tests;
 /// </summary>
 public class AddConfigurationTests
 {
-    /// <summary>The parts list's rows as "IDENTIFIER xQUANTITY".</summary>
-    private static string[] Parts(string screen)
-    {
-        return Regex.Matches(screen, "Identifier=\"(\\S+)\" Quantity=(\\d+)")
-            .Select(match => match.Groups[1].Value + " x" + match.Groups[2].Value).ToArray();
-    }
-
     [Fact]
     public void FamilyListAddsTheChosenController()
     {
@@ -27,7 +20,7 @@ public class AddConfigurationTests
         app.Do("click btnAddConfig", "click ButtonList 3", "doubleclick ControllerList 0");
 
         string screen = app.Show();
-        Assert.Equal(new[] { "TM221C16T x1", "TM241C24R x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221C16T x1", "TM241C24R x1" }, App.Parts(screen));
         Assert.Equal(2, Regex.Matches(screen, "UIConfiguration\\r?\\n").Count);
         Assert.DoesNotContain("UIListWindow", screen);
     }
@@ -42,7 +35,7 @@ public class AddConfigurationTests
         Assert.Contains("TextBlock GroupName \"Modicon M221 (TM221CE16T)\"", screen);
         Assert.Matches("ComboBox combo2Box disabled\\r?\\n\\s*\\[0\\]\\* ComboBoxItem \"9 inputs, 7 source transistor outputs\"\\r?\\n\\s*TextBlock", screen);
 
-        Assert.Equal(new[] { "TM221CE16T x1" }, Parts(app.Do("click btnOK", "show")));
+        Assert.Equal(new[] { "TM221CE16T x1" }, App.Parts(app.Do("click btnOK", "show")));
     }
 
     [Fact]
@@ -68,7 +61,7 @@ public class AddConfigurationTests
             Regex.Matches(families, "GroupName \"(.*)\"").Select(match => match.Groups[1].Value));
 
         string screen = app.Do("click ButtonList 1", "show");
-        Assert.Equal(new[] { "TM221CE16T x1", "TM3DI16 x1", "TMC2AQ2C x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221CE16T x1", "TM3DI16 x1", "TMC2AQ2C x1" }, App.Parts(screen));
         Assert.DoesNotContain("UIListWindow", screen);
     }
 
@@ -85,7 +78,7 @@ public class AddConfigurationTests
         Assert.Contains("AttributeColumn=\"Width (mm)\" SourcePartColumn=\"125\"", table);
 
         string screen = app.Do("click 1 2", "show");
-        Assert.Equal(new[] { "TM251MESC x1", "TM3DI16 x1", "TM3DQ8T x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM251MESC x1", "TM3DI16 x1", "TM3DQ8T x1" }, App.Parts(screen));
         Assert.DoesNotContain("UICrossReference", screen);
     }
 }

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,6 +30,13 @@ public sealed class App
     }
 
     public string Show() => Do("show");
+
+    /// <summary>The parts list's rows as "IDENTIFIER xQUANTITY".</summary>
+    public static string[] Parts(string screen)
+    {
+        return Regex.Matches(screen, "Identifier=\"(\\S+)\" Quantity=(\\d+)")
+            .Select(match => match.Groups[1].Value + " x" + match.Groups[2].Value).ToArray();
+    }
 
     /// <summary>A new start of the program on the same data folder.</summary>
     public App Restart() => new App(DataPath);

@@ -7,13 +7,6 @@ namespace Configurator.Tests;
 /// </summary>
 public class ExtensionTests
 {
-    /// <summary>The parts list's rows as "IDENTIFIER xQUANTITY".</summary>
-    private static string[] Parts(string screen)
-    {
-        return Regex.Matches(screen, "Identifier=\"(\\S+)\" Quantity=(\\d+)")
-            .Select(match => match.Groups[1].Value + " x" + match.Groups[2].Value).ToArray();
-    }
-
     /// <summary>A TM221C16T configuration from the M221 list, with as many TM3DI8 modules from the TM3 list.</summary>
     private static App AddM221(int nModules = 0)
     {
@@ -43,7 +36,7 @@ public class ExtensionTests
         Assert.Contains("TextBlock Description \"This island holds the maximum number of TM3 modules. Add a transmitter to start a second island?\"", ask);
 
         string screen = app.Do("click btnButton2", "doubleclick ControllerList 1", "click btnAnnotations", "show");
-        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x1", "TM3DI8 x7", "TM3XREC1 x1", "TM3XTRA1 x1", "VDIP184546050 x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x1", "TM3DI8 x7", "TM3XREC1 x1", "TM3XTRA1 x1", "VDIP184546050 x1" }, App.Parts(screen));
         Assert.Matches("Border Cable\\r?\\n\\s*Button btnPart\\r?\\n\\s*Image Image\\r?\\n\\s*TextBlock DeviceName \"TM3XTRA1\"", screen);
         Assert.Matches("ConfigRow2Center\\r?\\n\\s*UIConfigurationPart\\r?\\n\\s*Border Cable\\r?\\n.*\\r?\\n.*\\r?\\n\\s*TextBlock DeviceName \"TM3XREC1\"(\\r?\\n.*){4}DeviceName \"TM3DI16\"", screen);
         Assert.Matches("Tm3CountRow1 \"7\\D+7\"", screen);
@@ -65,7 +58,7 @@ public class ExtensionTests
         string kept = app.Do("click Checkbox", "click btnOK", "select combo2Box 3", "click btnOK", "show");
         Assert.Contains("Button btnOK \"Add\"", kept);
         Assert.Contains("TextBlock WindowTitle \"Module assistant\"", kept);
-        Assert.Equal(new[] { "TM221C16T x1", "TM3DQ16T x1", "TM3DQ8R x1" }, Parts(kept));
+        Assert.Equal(new[] { "TM221C16T x1", "TM3DQ16T x1", "TM3DQ8R x1" }, App.Parts(kept));
 
         string reset = app.Do("click btnReset", "show");
         Assert.Contains("TextBlock GroupName \"Modicon TM3 (TM3DI8)\"", reset);
@@ -89,7 +82,7 @@ public class ExtensionTests
         Assert.Matches("Button 1\\r?\\n.*\\r?\\n\\s*Button 1\\r?\\n.*\\r?\\n\\s*Button 1 disabled", table);
 
         string screen = app.Do("click 1 2", "show");
-        Assert.Equal(new[] { "TM221C16T x1", "TMC2AI2 x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221C16T x1", "TMC2AI2 x1" }, App.Parts(screen));
         Assert.Contains("Function=\"Analog inputs, 12 bit\" Amount=2", screen);
         Assert.DoesNotContain("UICrossReference", screen);
     }
@@ -107,7 +100,7 @@ public class ExtensionTests
         Assert.Contains("TextBlock text1Block \"2 x USB programming cable, 3 m\"", guided);
 
         string changed = app.Do("click btnOK", "show");
-        Assert.Equal(new[] { "TCSXCNAMUM3P x2", "TM221C16R x1", "TMC2AI2 x1" }, Parts(changed));
+        Assert.Equal(new[] { "TCSXCNAMUM3P x2", "TM221C16R x1", "TMC2AI2 x1" }, App.Parts(changed));
         Assert.Contains("Type=\"\" Function=\"Relay outputs\" Amount=7", changed);
         Assert.Contains("Function=\"Analog inputs, 12 bit\" Amount=2", changed);
 
@@ -132,16 +125,16 @@ public class ExtensionTests
         Assert.DoesNotContain("Checkbox", change);
 
         string changed = app.Do("select combo2Box 1", "click text1Btn", "click btnPlus 1", "click btnOK", "click btnOK", "show");
-        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x2", "TM3DI8 x6", "TM3XREC1 x1", "TM3XTRA1 x1", "TMAT2MSET x1", "VDIP184546050 x1" }, Parts(changed));
+        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x2", "TM3DI8 x6", "TM3XREC1 x1", "TM3XTRA1 x1", "TMAT2MSET x1", "VDIP184546050 x1" }, App.Parts(changed));
 
         string deleted = app.Do("click btnPart 3", "click btnDelete", "click btnButton2", "show");
-        Assert.Contains("TM3DI8 x5", Parts(deleted));
+        Assert.Contains("TM3DI8 x5", App.Parts(deleted));
 
         string ask = app.Do("click btnPart 8", "click btnDelete", "show");
         Assert.Contains("TextBlock WindowTitle \"Delete island link\"", ask);
 
         string screen = app.Do("click btnButton2", "show");
-        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x1", "TM3DI8 x5", "TMAT2MSET x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221C16T x1", "TM3DI16 x1", "TM3DI8 x5", "TMAT2MSET x1" }, App.Parts(screen));
         Assert.DoesNotContain("Island2", screen);
         Assert.Contains("Button btnAreaLarge1 \"+\"", screen);
         Assert.DoesNotContain("UIListWindow", screen);

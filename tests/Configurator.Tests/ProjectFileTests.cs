@@ -11,13 +11,6 @@ public class ProjectFileTests
 {
     private static readonly string[] AddTM221C16R = { "click btnAddConfig", "click ButtonList 1", "doubleclick ControllerList 0" };
 
-    /// <summary>The parts list's rows as "IDENTIFIER xQUANTITY".</summary>
-    private static string[] Parts(string screen)
-    {
-        return Regex.Matches(screen, "Identifier=\"(\\S+)\" Quantity=(\\d+)")
-            .Select(match => match.Groups[1].Value + " x" + match.Groups[2].Value).ToArray();
-    }
-
     /// <summary>A project file of one configuration a line, its part identifiers separated by spaces.</summary>
     private static string WriteProject(string file, params string[] configurations)
     {
@@ -62,7 +55,7 @@ public class ProjectFileTests
         WriteProject(Path.Combine(app.DataPath, "Projects", "plant.msx"), "TM221C16R TM3DI8", "TM241CE24T XYZ999");
 
         string screen = app.Do("click btnOpen", "select FileList 0", "click btnOK", "show");
-        Assert.Equal(new[] { "TM221C16R x1", "TM241CE24T x1", "TM3DI8 x1", "XYZ999 x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM221C16R x1", "TM241CE24T x1", "TM3DI8 x1", "XYZ999 x1" }, App.Parts(screen));
         Assert.Contains("Identifier=\"XYZ999\" Quantity=1 Name=\"Unknown\"", screen);
         Assert.Equal(2, Regex.Matches(screen, "UIConfiguration\\r?\\n").Count);
         // the first configuration goes on growing, the one with the unknown part does not
@@ -79,10 +72,10 @@ public class ProjectFileTests
         app.Do(AddTM221C16R);
 
         Assert.Contains("TextBlock WindowTitle \"New project\"", app.Do("click btnNew", "show"));
-        Assert.Equal(new[] { "TM221C16R x1" }, Parts(app.Do("click btnButton1", "show")));
+        Assert.Equal(new[] { "TM221C16R x1" }, App.Parts(app.Do("click btnButton1", "show")));
 
         string screen = app.Do("click btnNew", "click btnButton2", "show");
-        Assert.Empty(Parts(screen));
+        Assert.Empty(App.Parts(screen));
         Assert.Matches("StackPanel ConfigurationList\\r?\\n\\s*TextBlock PartsListTitle", screen);
         Assert.Matches("ListBox StatisticList\\r?\\n\\s*Grid DialogLayer\\s*$", app.Do("click btnNew", "show"));
     }
@@ -111,7 +104,7 @@ public class ProjectFileTests
             player.Kill();
         }
 
-        Assert.Equal(new[] { "TM241CE24T x1", "TM3DQ8R x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM241CE24T x1", "TM3DQ8R x1" }, App.Parts(screen));
         Assert.Single(Regex.Matches(screen, "UIConfiguration\\r?\\n"));
         Assert.Equal(2, Regex.Matches(screen, "UIConfigurationPart").Count);
         Assert.DoesNotContain("exception:", screen);
@@ -142,7 +135,7 @@ public class ProjectFileTests
         Assert.Equal(2, loaded.GetController().GetAccessories()["TMASD1"]);
         Assert.Equal("TM221C16R", project.GetConfiguration(1).GetController().GetIdentifier());
         Assert.Equal(new[] { "TM221C16R x1", "TM241CE24T x1", "TM3DI8 x1", "TM3DQ8R x1", "TM3XREC1 x1",
-            "TM3XTRA1 x1", "TMASD1 x2", "TMC4AI2 x1", "TMC4AQ2 x1", "VDIP184546050 x1" }, Parts(app.Show()));
+            "TM3XTRA1 x1", "TMASD1 x2", "TMC4AI2 x1", "TMC4AQ2 x1", "VDIP184546050 x1" }, App.Parts(app.Show()));
         project.Save("trip.msx");
         Assert.Equal(saved, File.ReadAllText(file));
     }
@@ -163,7 +156,7 @@ public class ProjectFileTests
         Assert.Contains("TextBlock WindowTitle \"Save project\"", app.Show());
         string screen = app.Do("type txtField mine", "click btnOK", "show");
         Assert.Contains("<identifier>TM221C16R</identifier>", File.ReadAllText(Path.Combine(app.DataPath, "Projects", "mine.msx")));
-        Assert.Equal(new[] { "TM251MESE x1" }, Parts(screen));
+        Assert.Equal(new[] { "TM251MESE x1" }, App.Parts(screen));
         Assert.False(MainWindow.m_ImportProjectRequested);
         Assert.Equal("sent.msx", main.GetProject().GetCurrentProject());
     }
