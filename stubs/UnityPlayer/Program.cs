@@ -54,7 +54,8 @@ namespace UnityPlayer
 
         /// <summary>
         /// Builds the scene (main window object with the Noesis panel, MainWindow and Coroutiner; a main camera),
-        /// calls Awake and Start and runs the first frames. Called again, it starts the program anew.
+        /// calls Awake and Start (an exception from Start is printed, as Unity logs it) and runs the first frames.
+        /// Called again, it starts the program anew.
         /// The program takes its command line (args of Main) from the process: Environment.GetCommandLineArgs.
         /// </summary>
         public void Start()
@@ -67,7 +68,14 @@ namespace UnityPlayer
             main.AddComponent<Coroutiner>();
             new GameObject().AddComponent<Camera>();
             PlayerLoop.Awake();
-            PlayerLoop.Start();
+            try
+            {
+                PlayerLoop.Start();
+            }
+            catch (Exception e)
+            {
+                PrintException(e);
+            }
             RunFrames();
         }
 
@@ -88,8 +96,7 @@ namespace UnityPlayer
             }
             catch (Exception e)
             {
-                Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
-                Console.Error.WriteLine(e);
+                PrintException(e);
             }
             finally
             {
@@ -97,6 +104,12 @@ namespace UnityPlayer
             }
             console.Write(output.ToString());
             return output.ToString();
+        }
+
+        private static void PrintException(Exception e)
+        {
+            Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+            Console.Error.WriteLine(e);
         }
 
         private void RunFrames()

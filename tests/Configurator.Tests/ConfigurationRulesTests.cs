@@ -104,7 +104,7 @@ public class ConfigurationRulesTests
         new App();
         PartsDatabase db = MainWindow.GetDB();
 
-        Assert.Equal(new[] { "TMC2SL1", "TMC2AI2", "TMC2TI2", "TMC2AQ2V", "TMC2AQ2C" }, Ids(db.GetAllCompatibleObjectsOfType("TM221C16T", "cartridge")));
+        Assert.Equal(new[] { "TMC2AI2", "TMC2TI2", "TMC2AQ2V", "TMC2AQ2C", "TMC2SL1" }, Ids(db.GetAllCompatibleObjectsOfType("TM221C16T", "cartridge")));
         Assert.Equal(new[] { "TMC4AI2", "TMC4TI2", "TMC4AQ2" }, Ids(db.GetAllCompatibleObjectsOfType("TM241C24R", "cartridge")));
         Assert.DoesNotContain("TM4ES4", Ids(db.GetAllCompatibleObjectsOfType("TM221C16T", "extension")));
         Assert.Contains("TM4ES4", Ids(db.GetAllCompatibleObjectsOfType("TM241C24R", "extension")));

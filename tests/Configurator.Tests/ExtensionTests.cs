@@ -91,7 +91,7 @@ public class ExtensionTests
     public void ChangingTheControllerThenDeletingTheConfiguration()
     {
         App app = AddM221();
-        string accessories = app.Do("click btnPart 1", "select combo2Box 0", "select combo6Box 2", "click text1Btn", "show");
+        string accessories = app.Do("click btnPart 1", "select combo2Box 0", "select combo6Box 1", "click text1Btn", "show");
         Assert.Contains("TextBlock WindowTitle \"Accessories\"", accessories);
         Assert.DoesNotContain("Change controller", accessories);
 
@@ -104,14 +104,22 @@ public class ExtensionTests
         Assert.Contains("Type=\"\" Function=\"Relay outputs\" Amount=7", changed);
         Assert.Contains("Function=\"Analog inputs, 12 bit\" Amount=2", changed);
 
+        // with two slots, the serial line cartridge leaves the other slot's list and the positions still match
+        string twoSlots = app.Do("click btnPart 1", "select combo2Box 3", "select combo7Box 1", "select combo6Box 5", "click btnOK", "show");
+        Assert.Equal(new[] { "TCSXCNAMUM3P x2", "TM221C40R x1", "TMC2AI2 x1", "TMC2SL1 x1" }, App.Parts(twoSlots));
+        Assert.Contains("Function=\"Serial lines\" Amount=2", twoSlots);
+
+        // a second configuration, both with a second island: each has its own cable
+        app.Do("click btnAreaLarge1", "click ButtonList 1", "doubleclick ControllerList 44", "click btnAddConfig", "click ButtonList 3",
+            "doubleclick ControllerList 0", "click btnAreaLarge1", "click ButtonList 1", "doubleclick ControllerList 44");
         string ask = app.Do("click btnPart 1", "click btnDelete", "show");
         Assert.Contains("TextBlock WindowTitle \"Delete configuration\"", ask);
         Assert.Contains("UIConfiguration", app.Do("click btnButton1", "show"));
 
         string screen = app.Do("click btnDelete", "click btnButton2", "show");
-        Assert.Matches("StackPanel ConfigurationList\\r?\\nTextBlock PartsListTitle", screen);
-        Assert.Matches("ListBox PartsList\\r?\\nTextBlock StatisticsTitle", screen);
-        Assert.Matches("ListBox StatisticList\\r?\\nGrid DialogLayer\\r?\\n$", screen);
+        Assert.Equal(new[] { "TM241C24R x1", "TM3XREC1 x1", "TM3XTRA1 x1", "VDIP184546050 x1" }, App.Parts(screen));
+        Assert.Single(Regex.Matches(screen, "UIConfiguration\\r?\\n"));
+        Assert.DoesNotContain("TM221C40R", screen);
     }
 
     [Fact]

@@ -441,7 +441,7 @@ public class Configuration
                 ConfigurationPart oPart = island[i];
                 oPart.Remove();
 
-                if(IsTransmitterOrReceiver(oPart.GetIdentifier()))
+                if(IsTransmitter(oPart.GetIdentifier()))
                     MainWindow.GetInstance().GetProject().RemoveFromPartsList(GetCableId());
 
             }
