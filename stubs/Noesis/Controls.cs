@@ -10,9 +10,6 @@ namespace Noesis
     public class Control : FrameworkElement
     {
         private SolidColorBrush m_Background;
-        private SolidColorBrush m_Foreground;
-        private float m_FontSize;
-        private FontWeight m_FontWeight;
         private int m_TabIndex;
 
         public event MouseButtonEventHandler MouseDoubleClick;
@@ -20,21 +17,6 @@ namespace Noesis
         public void SetBackground(SolidColorBrush brush)
         {
             m_Background = brush;
-        }
-
-        public void SetForeground(SolidColorBrush brush)
-        {
-            m_Foreground = brush;
-        }
-
-        public void SetFontSize(float size)
-        {
-            m_FontSize = size;
-        }
-
-        public void SetFontWeight(FontWeight weight)
-        {
-            m_FontWeight = weight;
         }
 
         public void SetTabIndex(int index)
@@ -319,7 +301,6 @@ namespace Noesis
         private string m_Text = string.Empty;
         private int m_MaxLength;
         private int m_MaxLines;
-        private TextWrapping m_TextWrapping;
 
         /// <summary>
         /// Raised whenever the text changes, by the user or by code.
@@ -352,11 +333,6 @@ namespace Noesis
         public void SetMaxLines(int lines)
         {
             m_MaxLines = lines;
-        }
-
-        public void SetTextWrapping(TextWrapping wrapping)
-        {
-            m_TextWrapping = wrapping;
         }
     }
 

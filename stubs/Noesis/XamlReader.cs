@@ -9,7 +9,7 @@ namespace Noesis
 {
     /// <summary>
     /// Element names are the classes of namespace Noesis. Read are x:Name, x:Key, Text, Content, Visibility, IsEnabled, Orientation,
-    /// Width, Height and Margin; property elements (Grid.RowDefinitions, ListBox.ItemTemplate, ...) and all other
+    /// Width and Height; property elements (Grid.RowDefinitions, ListBox.ItemTemplate, ...) and all other
     /// attributes are skipped. Each file read is one namescope.
     /// </summary>
     internal static class XamlReader
@@ -75,8 +75,6 @@ namespace Noesis
                     element.SetWidth(ParseFloat(value));
                 else if (attribute.Name == "Height")
                     element.SetHeight(ParseFloat(value));
-                else if (attribute.Name == "Margin")
-                    element.SetMargin(ParseThickness(value));
             }
 
             foreach (XElement child in node.Elements().Where(e => !e.Name.LocalName.Contains('.')))
@@ -94,12 +92,6 @@ namespace Noesis
         private static float ParseFloat(string text)
         {
             return float.Parse(text, CultureInfo.InvariantCulture);
-        }
-
-        private static Thickness ParseThickness(string text)
-        {
-            float[] v = text.Split(',').Select(ParseFloat).ToArray();
-            return v.Length == 1 ? new Thickness(v[0]) : new Thickness(v[0], v[1], v[2], v[3]);
         }
     }
 }

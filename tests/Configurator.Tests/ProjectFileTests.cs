@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Reflection;
 using System.Text.RegularExpressions;
 
 namespace Configurator.Tests;
@@ -138,26 +137,5 @@ public class ProjectFileTests
             "TM3XTRA1 x1", "TMASD1 x2", "TMC4AI2 x1", "TMC4AQ2 x1", "VDIP184546050 x1" }, App.Parts(app.Show()));
         project.Save("trip.msx");
         Assert.Equal(saved, File.ReadAllText(file));
-    }
-
-    [Fact]
-    public void ImportAfterUnsavedChangesSavesTheProjectFirst()
-    {
-        App app = new App();
-        string import = WriteProject(Path.Combine(app.DataPath, "Export", "sent.msx"), "TM251MESE");
-        app.Do(AddTM221C16R);
-        // the question MainWindow asks at start when the project holds unsaved changes, answered Yes
-        MainWindow main = MainWindow.GetInstance();
-        typeof(MainWindow).GetField("m_sImportPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(main, import);
-        typeof(MainWindow).GetMethod("OnImportProjectCallback", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(main, new object[] { MainWindow.GetString("GlobalYesBtn") });
-
-        Assert.True(MainWindow.m_ImportProjectRequested);
-        Assert.Contains("TextBlock WindowTitle \"Save project\"", app.Show());
-        string screen = app.Do("type txtField mine", "click btnOK", "show");
-        Assert.Contains("<identifier>TM221C16R</identifier>", File.ReadAllText(Path.Combine(app.DataPath, "Projects", "mine.msx")));
-        Assert.Equal(new[] { "TM251MESE x1" }, App.Parts(screen));
-        Assert.False(MainWindow.m_ImportProjectRequested);
-        Assert.Equal("sent.msx", main.GetProject().GetCurrentProject());
     }
 }

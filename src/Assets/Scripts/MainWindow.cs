@@ -87,14 +87,7 @@ public class MainWindow : MonoBehaviour
         m_sImportPath = Environment.GetCommandLineArgs().FirstOrDefault(arg => arg.EndsWith(".msx"));
         if (m_sImportPath != null)
         {
-            if (m_Project.IsChanged())
-            {
-                GenericInfoPopup.OpenDialog(GetString("MainWindowImportProjectTitleTxt"), GetString("MainWindowImportProjectContentTxt"), GetString("GlobalNoBtn"), GetString("GlobalYesBtn"), OnImportProjectCallback);
-            }
-            else
-            {
-                ImportProject();
-            }
+            ImportProject();
         }
     }
 
@@ -282,20 +275,6 @@ public class MainWindow : MonoBehaviour
     {
         m_ImportProjectRequested = false;
         m_Project.Load(m_sImportPath, true);
-    }
-
-    private bool OnImportProjectCallback(string buttonName)
-    {
-        if (buttonName == GetString("GlobalYesBtn"))
-        {
-            m_ImportProjectRequested = true;
-            SaveFileWindow.OpenWindow();
-        }
-        else
-        {
-            ImportProject();
-        }
-        return true;
     }
 
     private void SetTexts()
