@@ -64,7 +64,7 @@ public class CSVSeparatorInputBox
         m_CSVSeparatorInputBox.SetDescription(strDescription);
     }
 
-    private static UICSVSeparatorInputBox m_CSVSeparatorInputBox;
+    private UICSVSeparatorInputBox m_CSVSeparatorInputBox;
     private TextBlock m_TextBlock;
     private string m_Input = string.Empty;
 }

@@ -31,6 +31,7 @@ public class LanguageBoxItem : BaseComponent
       if (_LanguageText != value) {
         _LanguageText = value;
         NotifyPropertyChanged("PropertyName");
+        NotifyPropertyChanged("LanguageText");
       }
     }
   }

@@ -56,6 +56,7 @@ public static UIOptionsWindow OpenDialog()
         MainWindow.GetInstance().SetUnitSystem(m_sSavedUnitSystem);
         MainWindow.GetInstance().SetCSVSeparator(m_sSavedCSVSeparator);
         MainWindow.GetInstance().GetProject().SetTexts();
+        CloseDialog();
     }
 
     void OnOK(BaseComponent b, RoutedEventArgs a)

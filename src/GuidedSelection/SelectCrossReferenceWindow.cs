@@ -109,6 +109,7 @@ public class SelectCrossReferenceWindow {
         int amountSubstitutes = SubstitutionsList.Count;
         if (amountSubstitutes > 4) {
             amountSubstitutes = 4;
+            SubstitutionsList.RemoveRange(4, SubstitutionsList.Count - 4);
         } else if (amountSubstitutes < 4) {
             for (int i = 0; i < 4 - amountSubstitutes; i++) {
                 AddPartEntry(null, true);
@@ -561,6 +562,7 @@ public class SelectCrossReferenceWindow {
                 oController = CurrentConfig.GetController();
                 DBPartController DBController = (DBPartController)oController.GetPart();
                 int DBControllerCartridges = System.Convert.ToInt32(DBController.Cartridgeslots);
+                m_FreeCartridgeSlots = 0;
                 if (DBControllerCartridges > 0) {
                     int ExistingCartridges = oController.GetCartridges().Count;
                     iFreeCartridgeSlots = DBControllerCartridges - ExistingCartridges;

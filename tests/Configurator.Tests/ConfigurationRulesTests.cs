@@ -96,6 +96,12 @@ public class ConfigurationRulesTests
         string full = app.Do("click btnButton1", "click btnAreaLarge1", "click ButtonAssistant 1", "show");
         Assert.Contains("No more TM3 modules can be added to this configuration.", full);
         Assert.DoesNotContain("Add a transmitter", full);
+
+        // once the current configuration is removed, a part has none to go to
+        Project project = MainWindow.GetInstance().GetProject();
+        project.RemoveCurrentConfiguration();
+        project.AddPartToCurrentConfig("TM3DI8");
+        Assert.Empty(App.Parts(app.Show()));
     }
 
     [Fact]

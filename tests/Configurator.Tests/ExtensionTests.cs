@@ -73,8 +73,24 @@ public class ExtensionTests
     public void CrossReferenceInsertsTheSubstitutionsThatFitTheController()
     {
         App app = AddM221();
+        // A-DI16 with five substitutions; B-SM8DQT, vendor B's only module reference, not offered here
+        PartsDatabase db = MainWindow.GetDB();
+        db.GetPartByIdentifier("A-DI16").Substitutions.AddRange(new[] { new List<string> { "TM3DI16K" }, new List<string> { "TM3DI32K" } });
+        db.GetPartByIdentifier("B-SM8DQT").LocalOffers.Add("offer_china");
         string references = app.Do("click btnAreaLarge1", "click ButtonAssistant 3", "show");
         Assert.Matches("ComboBox combo2Box\\r?\\n\\s*\\[0\\]\\* \"A-DI16\"\\r?\\n\\s*\\[1\\]  \"A-AI2\"", references);
+
+        // vendor B lists no reference and Next keeps the window; back at vendor A the first reference is chosen
+        string none = app.Do("select combo2Box 1", "select combo1Box 1", "click btnOK", "show");
+        Assert.Matches("ComboBox combo2Box\\r?\\n\\s*StackPanel", none);
+        Assert.Contains("Button btnOK \"Next\"", none);
+        Assert.Contains("[0]* \"A-DI16\"", app.Do("select combo1Box 0", "show"));
+
+        // the first four of five substitutions fill the table's four columns
+        string four = app.Do("click btnOK", "show");
+        Assert.Equal(4, Regex.Matches(four, "Button 1( disabled)?\\r?\\n").Count);
+        Assert.Contains("SourcePartColumn=\"16\" SubstituteColumn1=\"16\" SubstituteColumn2=\"16\" SubstituteColumn3=\"16\" SubstituteColumn4=\"16\"", four);
+        app.Do("click btnClose", "click btnAreaLarge1", "click ButtonAssistant 3");
 
         // TMC4AI2 does not fit an M221: its "Use this" is disabled
         string table = app.Do("select combo2Box 1", "click btnOK", "show");
@@ -85,6 +101,11 @@ public class ExtensionTests
         Assert.Equal(new[] { "TM221C16T x1", "TMC2AI2 x1" }, App.Parts(screen));
         Assert.Contains("Function=\"Analog inputs, 12 bit\" Amount=2", screen);
         Assert.DoesNotContain("UICrossReference", screen);
+
+        // an M251 has no cartridge slot, whatever the M221 had free
+        app.Do("click btnAddConfig", "click ButtonList 4", "doubleclick ControllerList 0");
+        string m251 = app.Do("click btnAreaLarge1 2", "click ButtonAssistant 4", "select combo2Box 1", "click btnOK", "show");
+        Assert.Matches("Button 1\\r?\\n.*\\r?\\n\\s*Button 1 disabled\\r?\\n.*\\r?\\n\\s*Button 1 disabled", m251);
     }
 
     [Fact]

@@ -36,6 +36,7 @@ public class OptionsTests
         Assert.Contains("Button btnNew \"New\"", app.Do("select cmbLanguage 0", "select cmbInput 1 2", "type txtCSVSeparator ,", "show"));
         string restored = app.Do("click btnClose", "show");
         Assert.DoesNotContain("UIOptionsWindow", restored);
+        Assert.Empty(MainWindow.oScrollViewerList.ScrollViewerList);
         Assert.Contains("Button btnNew \"新建\"", restored);
         Assert.Equal("unit_imperial", MainWindow.GetInstance().GetUnitSystem());
         Assert.Equal("|", MainWindow.GetInstance().GetCSVSeparator());

@@ -189,7 +189,7 @@ public class OutputTests
         App app = new App();
         Project project = MainWindow.GetInstance().GetProject();
         Configuration m221 = project.GetConfiguration(project.AddConfiguration("TM221C16T"));
-        m221.GetController().ChangeCartridges(new List<string> { "TMC2AI2" });
+        m221.GetController().ChangeCartridges(new List<string> { "TMC2AI2", "XYZC" });
         m221.AddPart("TM3DI16");
         m221.AddPart("TM2DDI8DT");
         m221.AddPart("TM3DI16");
@@ -203,6 +203,7 @@ public class OutputTests
         Assert.Equal(MainWindow.GetSoMachineDB().GetHeader().Replace("\n", "\r\n") + "\r\n"
             + "setup_device(\"TM221C16T\", 4096, \"0C02\")\r\n"
             + "setup_device(\"TMC2AI2\", 4100, \"0E4B\")\r\n"
+            + "setup_device(\"XYZC\", None, None)\r\n"
             + "setup_device(\"TM3DI16\", 4097, \"0D19\")\r\n"
             + "setup_device(\"TM2DDI8DT\", 4098, \"0D48\")\r\n"
             + "setup_device(\"TM4ES4\", 4099, \"0D46\")\r\n"
@@ -210,7 +211,7 @@ public class OutputTests
             + "setup_device(\"XYZ999\", None, None)\r\n"
             + "\r\n"
             // TM2 modules stand after the TM3 modules, TM4 modules before the controller; the controller is added first
-            + "init_configuration()\r\nadd_controller(\"TM221C16T\", \"TM221C16T\")\r\nadd_cartridge(\"TMC2AI2\", \"TMC2AI2\")\r\n"
+            + "init_configuration()\r\nadd_controller(\"TM221C16T\", \"TM221C16T\")\r\nadd_cartridge(\"TMC2AI2\", \"TMC2AI2\")\r\nadd_cartridge(\"XYZC\", \"XYZC\")\r\n"
             + "add_extension(\"TM3\", \"TM3DI16\", \"TM3DI16\")\r\nadd_extension(\"TM3\", \"TM3DI16\", \"TM3DI16\")\r\n"
             + "add_extension(\"TM2\", \"TM2DDI8DT\", \"TM2DDI8DT\")\r\n\r\n"
             + "init_configuration()\r\nadd_controller(\"TM251MESE\", \"TM251MESE\")\r\n"

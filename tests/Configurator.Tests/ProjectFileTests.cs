@@ -10,11 +10,12 @@ public class ProjectFileTests
 {
     private static readonly string[] AddTM221C16R = { "click btnAddConfig", "click ButtonList 1", "doubleclick ControllerList 0" };
 
-    /// <summary>A project file of one configuration a line, its part identifiers separated by spaces.</summary>
+    /// <summary>A project file of one configuration a line, its part identifiers separated by spaces, a part's cartridges after "/".</summary>
     private static string WriteProject(string file, params string[] configurations)
     {
         File.WriteAllText(file, "<configurations>" + string.Concat(configurations.Select(parts => "<configuration><parts>"
-            + string.Concat(parts.Split(' ').Select(part => "<part><identifier>" + part + "</identifier></part>"))
+            + string.Concat(parts.Split(' ').Select(part => part.Split('/')).Select(part => "<part><identifier>" + part[0] + "</identifier>"
+                + (part.Length > 1 ? "<cartridges>" + string.Concat(part.Skip(1).Select(cartridge => "<cartridge>" + cartridge + "</cartridge>")) + "</cartridges>" : "") + "</part>"))
             + "</parts></configuration>")) + "</configurations>");
         return file;
     }
@@ -62,6 +63,16 @@ public class ProjectFileTests
             Regex.Matches(screen, "Button btnAreaLarge1 (.*)").Select(match => match.Groups[1].Value.Trim()));
         Assert.Single(Regex.Matches(screen, "TextBlock Unknown \"\\?\""));
         Assert.DoesNotContain("UIFileWindow", screen);
+
+        // the unknown module took no TM3 slot, so its deletion frees none
+        string deleted = app.Do("click btnPart 4", "click btnDelete", "click btnButton2", "click btnAnnotations", "show");
+        Assert.Equal(new[] { "1 / 7", "0 / 7" }, Regex.Matches(deleted, "TextBlock Tm3CountRow1 \"(.*)\"").Select(match => match.Groups[1].Value));
+
+        // an unknown cartridge stays in its slot, beside the serial line cartridge too, when the controller is changed
+        app = new App();
+        WriteProject(Path.Combine(app.DataPath, "Projects", "plant.msx"), "TM221C40R/XYZC", "TM221C40R/TMC2SL1/XYZC");
+        string changed = app.Do("click btnOpen", "select FileList 0", "click btnOK", "click btnPart 1", "click btnOK", "click btnPart 2", "click btnOK", "show");
+        Assert.Equal(new[] { "TM221C40R x2", "TMC2SL1 x1", "XYZC x2" }, App.Parts(changed));
     }
 
     [Fact]

@@ -266,6 +266,10 @@ public class ConfigurationPart
             foreach (string strIdentifier in m_oCartridges)
             {
                 DBPartCartridge part = MainWindow.GetDB().GetPartByIdentifier(strIdentifier) as DBPartCartridge;
+                if (part == null)
+                {
+                    continue;
+                }
                 foreach (DBPart.Connection conn in part.Connections)
                 {
                     if (aConnections.ContainsKey(conn.Type))

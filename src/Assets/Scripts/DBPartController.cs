@@ -43,7 +43,7 @@ public class DBPartController : DBPart {
         select slot;
       Slots = new Dictionary<int, int[,]>();
       foreach (XElement s in sloteles)
-        Slots.Add((int)s.Attribute("number"), new int[(int)s.Element("physicalposition").Element("left"), (int)s.Element("physicalposition").Element("top")]);
+        Slots.Add((int)s.Attribute("number"), new int[,] { { (int)s.Element("physicalposition").Element("left"), (int)s.Element("physicalposition").Element("top") } });
     }
     Connections = new List<Connection>();
     if (data.Element("connections") != null) {

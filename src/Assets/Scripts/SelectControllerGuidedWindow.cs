@@ -517,7 +517,9 @@ public class SelectControllerGuidedWindow
             {
                 if (m_Cartridgeslot1.GetSelectedItem() != string.Empty)
                 {
-                    slots.Add(m_CartridgeslotData[selectedcartridge - 1].Identifier);
+                    // an entry that is not in the list of cartridges is the unknown cartridge the slot holds
+                    DBPart cartridge = m_CartridgeslotData.Find(c => c.GetDescription() == m_Cartridgeslot1.GetSelectedItem());
+                    slots.Add(cartridge != null ? cartridge.Identifier : m_oPart.GetCartridges()[0]);
                 }
             }
         }
@@ -528,7 +530,9 @@ public class SelectControllerGuidedWindow
             {
                 if (m_Cartridgeslot2.GetSelectedItem() != string.Empty)
                 {
-                    slots.Add(m_CartridgeslotData[selectedcartridge - 1].Identifier);
+                    // an entry that is not in the list of cartridges is the unknown cartridge the slot holds
+                    DBPart cartridge = m_CartridgeslotData.Find(c => c.GetDescription() == m_Cartridgeslot2.GetSelectedItem());
+                    slots.Add(cartridge != null ? cartridge.Identifier : m_oPart.GetCartridges()[1]);
                 }
             }
         }
@@ -601,11 +605,11 @@ public class SelectControllerGuidedWindow
             int cat1 = m_Cartridgeslot1.GetSelectedIndex();
             int cat2 = m_Cartridgeslot2.GetSelectedIndex();
             //check for combination of TMC2SL1 and TMC2REV1 etc.
-            if (cat1 > 0 && m_CartridgeslotData[cat1-1].Identifier == "TMC2SL1")
+            if (cat1 > 0 && m_CartridgeslotData.Exists(c => c.Identifier == "TMC2SL1" && c.GetDescription() == m_Cartridgeslot1.GetSelectedItem()))
             {
                 bTMC2SL1 = true;
             }
-            if (cat2 > 0 && m_CartridgeslotData[cat2 - 1].Identifier == "TMC2SL1")
+            if (cat2 > 0 && m_CartridgeslotData.Exists(c => c.Identifier == "TMC2SL1" && c.GetDescription() == m_Cartridgeslot2.GetSelectedItem()))
             {
                 bOtherSlots = true;
             }
@@ -624,6 +628,11 @@ public class SelectControllerGuidedWindow
                 {
                     //content unknown
                     m_Cartridgeslot1.AddItem(MainWindow.GetString("DBPartUnknownDisplayNameTxt"));
+                    if (m_Cartridgeslot1.GetSelectedIndex() == -1)
+                    {
+                        // the refresh above could not select the unknown content yet
+                        m_Cartridgeslot1.SelectItem(MainWindow.GetString("DBPartUnknownDisplayNameTxt"));
+                    }
                 }  
             }
             SetComboElementVisibility(m_guidedElement, "combo7", Noesis.Visibility.Collapsed);
@@ -641,6 +650,11 @@ public class SelectControllerGuidedWindow
                 {
                     //content unknown
                     m_Cartridgeslot2.AddItem(MainWindow.GetString("DBPartUnknownDisplayNameTxt"));
+                    if (m_Cartridgeslot2.GetSelectedIndex() == -1)
+                    {
+                        // the refresh above could not select the unknown content yet
+                        m_Cartridgeslot2.SelectItem(MainWindow.GetString("DBPartUnknownDisplayNameTxt"));
+                    }
                 }
             }
         }

@@ -372,7 +372,7 @@ public class ConfigurationBuilder{
             case Enum_profibus.yes:
                 foreach (KeyValuePair<string,SControllerData> Pair in m_Controllers)
                 {
-                    Pair.Value.m_aTm3Extensions.Add("TM4PDPS1");
+                    Pair.Value.m_aTm4Extensions.Add("TM4PDPS1");
 
                     if (Pair.Value.m_oPart.Family == "M221" || Pair.Value.m_oPart.Family == "M221 book")
                     {
@@ -530,7 +530,7 @@ public class ConfigurationBuilder{
                 }
             }
 
-            if (Pair.Value.m_oPart.Identifier == "TM251MESC")
+            if (Pair.Value.m_oPart.Identifier == "TM251MESC" && !m_Controllers.ContainsKey("TM251MESE"))
             {
                 bCheckEMA = false;
             }
@@ -1684,7 +1684,6 @@ public class ConfigurationBuilder{
                     else
                     {
                         InsertTm3Extensions(lTm3ExtensionsToInsert,true);
-                        return;
                     }
                 }
                 else

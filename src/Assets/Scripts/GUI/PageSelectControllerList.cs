@@ -142,6 +142,7 @@ namespace Noesis.Extended
 
         private void OnButtonBack(BaseComponent b, RoutedEventArgs a)
         {
+            OnClose(null, null);
             CloseDialog();
             SelectControllerFamilyWindow.OpenDialog();         
         }

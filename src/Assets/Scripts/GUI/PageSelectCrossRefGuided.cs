@@ -149,6 +149,7 @@ namespace Noesis.Extended
                 return; // Uninteresting, occurs when user is typing in the box
             }
             m_SelectedVendorIndex = m_VendorBox.GetSelectedIndex();
+            m_SelectedReferenceIndex = 0;
             UpdateReferenceBox(m_VendorBox.GetSelectedItem().AsString());
         }
         private void OnReferenceSelected(BaseComponent b, RoutedEventArgs a)
@@ -163,12 +164,11 @@ namespace Noesis.Extended
 
         private void OnButtonNext(BaseComponent b, RoutedEventArgs a)
         {
-            m_UIListWindow.SetVisibility(Visibility.Hidden);
-
             if (m_ReferenceBox.GetSelectedItem() == null)
             {
                 return; // Uninteresting, occurs when user is typing in the box
             }
+            m_UIListWindow.SetVisibility(Visibility.Hidden);
 
             m_SelectedReferenceIndex = m_ReferenceBox.GetSelectedIndex();
             SelectCrossReferenceWindow.OpenDialog(m_ReferenceBox.GetSelectedItem().AsString(), backSource);

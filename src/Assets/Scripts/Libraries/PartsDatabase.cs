@@ -348,12 +348,12 @@ public class PartsDatabase
     {
         var part = GetPartByIdentifier(id);
 
-        if (part.Substitutions != null)
+        if (part != null && part.Substitutions != null)
         {
             return part.Substitutions;
         }
 
-        return null;
+        return new List<List<string>>();
     }
 
     public List<string> GetFamiliesByType(string type)

@@ -64,13 +64,17 @@ public class StringDatabase
     }
 
     /// <summary>
-    /// Text of a key in a language; throws for an unknown key
+    /// Text of a key in a language; throws for an unknown key or a key without text in the language
     /// </summary>
     public string GetString(string locale, string key)
     {
         if (!m_StringList.ContainsKey(key))
         {
             throw new Exception("Unknown string: " + key);
+        }
+        if (m_StringList[key].Element(locale) == null)
+        {
+            throw new Exception("No " + locale + " text for string: " + key);
         }
         return m_StringList[key].Element(locale).Value;
     }

@@ -400,7 +400,7 @@ public class Configuration
     private int GetPowerConsumptionUpTo(string strBus, int nMaxIsland, int nMaxPart)
     {
         int nValue = 0;
-        for (int j = 0; j < nMaxIsland; j++)
+        for (int j = 0; j <= nMaxIsland; j++)
         {
             List<ConfigurationPart> configIsland = m_aIslands[j];
             for (int i = 0; i < configIsland.Count; i++)
@@ -829,8 +829,8 @@ public class Configuration
                     island.RemoveAt(i);
                     oConfigPart.Remove();
 
-                    // tm4 are not affaecting tm3 slots, thus exclude here
-                    if (confPart.GetBusType() != "TM4")
+                    // only extensions take tm3 slots, and tm4 are not affaecting them, thus exclude here
+                    if (confPart.GetType() == "extension" && confPart.GetBusType() != "TM4")
                     {
                         // if transmitter or receiver we dont count for tm3 slots
                         if (!IsTransmitterOrReceiver(confPart.GetIdentifier()))

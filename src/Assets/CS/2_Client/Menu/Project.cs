@@ -96,6 +96,10 @@ public class Project
 
     public Configuration GetConfiguration(int index)
     {
+        if (index < 0 || index >= m_aConfigurations.Count)
+        {
+            return null;
+        }
         return m_aConfigurations[index];
     }
 
@@ -344,6 +348,11 @@ public class Project
                             foreach (string strLoopCartridge in loCartridges)
                             {
                                 DBPart loDbPart = MainWindow.GetDB().GetPartByIdentifier(strLoopCartridge);
+                                if (loDbPart == null)
+                                {
+                                    loDbPart = new DBPart();
+                                    loDbPart.Identifier = strLoopCartridge;
+                                }
                                 if (!loDeviceDescriptionsCommands.Contains(loDbPart))
                                 {
                                     loDeviceDescriptionsCommands.Add(loDbPart);
@@ -537,7 +546,10 @@ public class Project
         for (uint i = 0; i < m_PartsListCollection.Count(); i++)
         {
             item = m_PartsListCollection.Get(i).As<PartListItem>();
-            temp += enclosingChar + item.Reference.GetName() + enclosingChar + seperator + enclosingChar + item.Name + enclosingChar + seperator + enclosingChar + item.Description + enclosingChar + seperator + enclosingChar + item.Quantity + enclosingChar + newLine;
+            // an enclosing character within a field is doubled
+            string name = enclosingChar.Length > 0 ? item.Name.Replace(enclosingChar, enclosingChar + enclosingChar) : item.Name;
+            string description = enclosingChar.Length > 0 ? item.Description.Replace(enclosingChar, enclosingChar + enclosingChar) : item.Description;
+            temp += enclosingChar + item.Reference.GetName() + enclosingChar + seperator + enclosingChar + name + enclosingChar + seperator + enclosingChar + description + enclosingChar + seperator + enclosingChar + item.Quantity + enclosingChar + newLine;
         }
         return temp;
     }

@@ -53,7 +53,7 @@ public class ScreenshotWindow
         yield return null;
         string filepath = MainWindow.GetInstance().GetProject().GetExportPath();
         DateTime dt = DateTime.Now;
-        string filename = "screen_" + dt.Year + dt.Month + dt.Day + dt.Hour + dt.Minute + dt.Second + ".png";
+        string filename = "screen_" + dt.ToString("yyyyMMddHHmmss") + ".png";
         //always delete existing files with same name!
         if (File.Exists(filepath + filename))
         {
@@ -128,9 +128,11 @@ public class ScreenshotWindow
             flippedShot.SetPixels(0, (height - 1) - nY, width, 1, pix);
         }
         flippedShot.Apply();
+        UnityEngine.Object.Destroy(screenShot);
 
         // Save flipped screenshot
         byte[] bytes = flippedShot.EncodeToPNG();
+        UnityEngine.Object.Destroy(flippedShot);
 
         File.WriteAllBytes(filePath, bytes);
     }
