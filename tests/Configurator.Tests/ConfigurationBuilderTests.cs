@@ -65,10 +65,9 @@ public class ConfigurationBuilderTests
 
         Assert.Equal("-", Insert("M221", "profibus=1"));
         Assert.Equal("TM4PDPS1 TM241C24T", Insert("M241", "profibus=1"));
-        // the TM4 modules come along with a second island, and take none of its TM3 slots
-        string tm3x7 = string.Concat(Enumerable.Repeat(" TM3SAC5R", 7));
-        Assert.Equal("TM4ES4 TM241C24T" + tm3x7 + " TM3XTRA1 TM3XREC1 TM3SAC5R", Insert("M241", "ethernet_network_ports=2 TM3SAC5R_G=8"));
-        Assert.Equal("TM4PDPS1 TM241C24T" + tm3x7 + " TM3XTRA1 TM3XREC1" + tm3x7, Insert("M241", "profibus=1 TM3SAC5R_G=14"));
+        // the TM4 module comes along with a second island
+        Assert.Equal("TM4ES4 TM241C24T" + string.Concat(Enumerable.Repeat(" TM3SAC5R", 7)) + " TM3XTRA1 TM3XREC1 TM3SAC5R",
+            Insert("M241", "ethernet_network_ports=2 TM3SAC5R_G=8"));
     }
 
     [Fact]

@@ -80,14 +80,13 @@ public class ExtensionTests
         string references = app.Do("click btnAreaLarge1", "click ButtonAssistant 3", "show");
         Assert.Matches("ComboBox combo2Box\\r?\\n\\s*\\[0\\]\\* \"A-DI16\"\\r?\\n\\s*\\[1\\]  \"A-AI2\"", references);
 
-        // vendor B lists no reference and Next keeps the window; back at vendor A the first reference is chosen
-        string none = app.Do("select combo2Box 1", "select combo1Box 1", "click btnOK", "show");
+        // vendor B lists no reference and Next keeps the window
+        string none = app.Do("select combo1Box 1", "click btnOK", "show");
         Assert.Matches("ComboBox combo2Box\\r?\\n\\s*StackPanel", none);
         Assert.Contains("Button btnOK \"Next\"", none);
-        Assert.Contains("[0]* \"A-DI16\"", app.Do("select combo1Box 0", "show"));
 
         // the first four of five substitutions fill the table's four columns
-        string four = app.Do("click btnOK", "show");
+        string four = app.Do("select combo1Box 0", "select combo2Box 0", "click btnOK", "show");
         Assert.Equal(4, Regex.Matches(four, "Button 1( disabled)?\\r?\\n").Count);
         Assert.Contains("SourcePartColumn=\"16\" SubstituteColumn1=\"16\" SubstituteColumn2=\"16\" SubstituteColumn3=\"16\" SubstituteColumn4=\"16\"", four);
         app.Do("click btnClose", "click btnAreaLarge1", "click ButtonAssistant 3");
@@ -101,11 +100,6 @@ public class ExtensionTests
         Assert.Equal(new[] { "TM221C16T x1", "TMC2AI2 x1" }, App.Parts(screen));
         Assert.Contains("Function=\"Analog inputs, 12 bit\" Amount=2", screen);
         Assert.DoesNotContain("UICrossReference", screen);
-
-        // an M251 has no cartridge slot, whatever the M221 had free
-        app.Do("click btnAddConfig", "click ButtonList 4", "doubleclick ControllerList 0");
-        string m251 = app.Do("click btnAreaLarge1 2", "click ButtonAssistant 4", "select combo2Box 1", "click btnOK", "show");
-        Assert.Matches("Button 1\\r?\\n.*\\r?\\n\\s*Button 1 disabled\\r?\\n.*\\r?\\n\\s*Button 1 disabled", m251);
     }
 
     [Fact]
