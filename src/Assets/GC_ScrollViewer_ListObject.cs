@@ -132,7 +132,7 @@ public class GCScrollViewerList
                     ScrollView.ScrollToVerticalOffset(Mathf.Clamp(moveTo,0,scrollableHeight));
                     HasScrolled = true;
 
-                    MainWindow.GetInstance().LooseFocus();
+                    MainWindow.GetInstance().LoseFocus();
                 }
 
             }

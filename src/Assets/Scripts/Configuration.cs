@@ -134,8 +134,8 @@ public class Configuration
         {
             for (int i = 0; i < m_aIslands[0].Count; i++)
             {
-                ConfigurationPart oPart2 = m_aIslands[0][i];
-                if (oPart2.GetType() == "extension" && oPart2.GetBusType()=="TM2")
+                ConfigurationPart oExistingPart = m_aIslands[0][i];
+                if (oExistingPart.GetType() == "extension" && oExistingPart.GetBusType()=="TM2")
                 {
                     bPositionChanges = true;
                     nInsertIndex = i;
@@ -145,7 +145,7 @@ public class Configuration
             }
         }
 
-        if (!IsTransmitterOrReceiver(strIdentifier) && m_nCurrentIsland == 1 && m_aIslands[1].Count > 7 && m_nFirstTm3Count < 7)
+        if (!IsTransmitterOrReceiver(strIdentifier) && m_nCurrentIsland == 1 && m_aIslands[1].Count > 7 && m_nFirstTm3Count < c_MaxTm3PerIsland)
         {
             bPositionChanges = true;
             nInsertIsland = 0;
@@ -502,13 +502,13 @@ public class Configuration
             from part in save
             select new XElement("part",
                 new XElement("identifier", part.m_Identifier),
-                WriteOptinonalDataCartridges(part.m_Cartridges ,"cartridges", "identifier"),
-                WriteOptinonalDataAccessories(part.m_Accessories, "accessories", "accessory", "identifier", "count")));
+                WriteOptionalDataCartridges(part.m_Cartridges ,"cartridges", "identifier"),
+                WriteOptionalDataAccessories(part.m_Accessories, "accessories", "accessory", "identifier", "count")));
 
         return doc;
     }
 
-    private XElement WriteOptinonalDataCartridges(List<string> additionalData, string motherTag, string childTag)
+    private XElement WriteOptionalDataCartridges(List<string> additionalData, string motherTag, string childTag)
     {
         var element = (XElement)null;
         if (additionalData.Count > 0)
@@ -520,7 +520,7 @@ public class Configuration
         return element;
     }
 
-    private XElement WriteOptinonalDataAccessories(Dictionary<string, int> additionalData, string motherTag1, string motherTag2, string childTag1, string childTag2)
+    private XElement WriteOptionalDataAccessories(Dictionary<string, int> additionalData, string motherTag1, string motherTag2, string childTag1, string childTag2)
     {
         var element = (XElement)null;
         if (additionalData.Count > 0)
@@ -734,7 +734,7 @@ public class Configuration
         return false;
     }
 
-    public Dictionary<string, int> getIslandConnectionDicitinary()
+    public Dictionary<string, int> getIslandConnectionDictionary()
     {
         Dictionary<string, int> islandConnections = new Dictionary<string, int>();
 

@@ -118,9 +118,9 @@ public class ConfigurationPart
         RemoveCartridgesFromPartsList();
 
         m_oCartridges = newCartridges;
-        for (int lvl = 0; lvl < m_oCartridges.Count; lvl++)
+        for (int i = 0; i < m_oCartridges.Count; i++)
         {
-            MainWindow.GetInstance().GetProject().AddToPartsList(m_oCartridges[lvl]);
+            MainWindow.GetInstance().GetProject().AddToPartsList(m_oCartridges[i]);
         }
     }
 
@@ -128,15 +128,15 @@ public class ConfigurationPart
     {
         m_oCartridges.AddRange(newCartridges);
 
-        for (int lvl = 0; lvl < newCartridges.Count; lvl++)
+        for (int i = 0; i < newCartridges.Count; i++)
         {
-            MainWindow.GetInstance().GetProject().AddToPartsList(newCartridges[lvl]);
+            MainWindow.GetInstance().GetProject().AddToPartsList(newCartridges[i]);
         }
 
     }
 
     /// <returns>Number of Cartridges</returns>
-    public int HasCartridgeCount()
+    public int GetCartridgeCount()
     {
         return m_oCartridges.Count;
     }
@@ -306,9 +306,7 @@ public class ConfigurationPart
         if (m_DBPart == null)
             return 0;
 
-        int nSum = m_DBPart.GetPower(strBus);
-
-        return nSum;
+        return m_DBPart.GetPower(strBus);
     }
 
     public string GetBusType()
@@ -473,9 +471,9 @@ public class ConfigurationPart
 			
 		}
         // cartridges
-        for (int lvl = 0; lvl < m_oCartridges.Count; lvl++)
+        for (int i = 0; i < m_oCartridges.Count; i++)
         {
-            MainWindow.GetInstance().GetProject().AddToPartsList(m_oCartridges[lvl]);
+            MainWindow.GetInstance().GetProject().AddToPartsList(m_oCartridges[i]);
         }
     }
 

@@ -266,7 +266,7 @@ public class MainWindow : MonoBehaviour
         m_ExportToggleButton.SetIsChecked(false);
     }
 
-    public void LooseFocus()
+    public void LoseFocus()
     {
         m_RootFramework.Focus();
     }

@@ -122,7 +122,7 @@ public class Project
         int index = -1;
         for (int c = 0; c < m_aConfigurations.Count; c++)
         {
-            foreach (KeyValuePair<string, int> entry in m_aConfigurations[c].getIslandConnectionDicitinary())
+            foreach (KeyValuePair<string, int> entry in m_aConfigurations[c].getIslandConnectionDictionary())
             {
                 coStatisticListItem = new StatisticListItem();
                 if (index == c)
@@ -134,8 +134,7 @@ public class Project
                     coStatisticListItem.Type = m_aConfigurations[c].getControllerName();
                     index = c;
                 }
-                string temp = "enum.connectiontype." + entry.Key;
-                coStatisticListItem.Function = MainWindow.GetString(temp);
+                coStatisticListItem.Function = MainWindow.GetString("enum.connectiontype." + entry.Key);
                 coStatisticListItem.Amount = entry.Value;
                 coStatisticListItem.Bold = FontWeight.Normal;
                 oStatisticListCollection.Add(coStatisticListItem);
@@ -163,8 +162,7 @@ public class Project
                     coStatisticListItem.Type = MainWindow.GetString("StatisticTotalTxt");
                     bFirstEntry = false;
                 }
-                string temp = "enum.connectiontype." + entry.Key;
-                coStatisticListItem.Function = MainWindow.GetString(temp);
+                coStatisticListItem.Function = MainWindow.GetString("enum.connectiontype." + entry.Key);
                 coStatisticListItem.Amount = entry.Value;
                 coStatisticListItem.Bold = FontWeight.ExtraBold;
                 oStatisticListCollection.Add(coStatisticListItem);
@@ -269,15 +267,15 @@ public class Project
             string strType;
             string strFormattedCommand;
             List<List<ConfigurationPart>> loIslands = loConfiguration.GetIslands();
-            ConfigurationPart xmlNode = loConfiguration.GetController();
-            if (xmlNode == null)
+            ConfigurationPart oMainPart = loConfiguration.GetController();
+            if (oMainPart == null)
             {
-                xmlNode = loConfiguration.GetFirstUnknownDeviceInConfig();
-                strIdentifier = xmlNode.GetIdentifier();
+                oMainPart = loConfiguration.GetFirstUnknownDeviceInConfig();
+                strIdentifier = oMainPart.GetIdentifier();
             }
             else
             {
-                strIdentifier = xmlNode.GetIdentifier();
+                strIdentifier = oMainPart.GetIdentifier();
             }
             strFormattedCommand = string.Format(oSoMachineDatabase.GetCommandAddController(), strIdentifier, strIdentifier);
 
@@ -293,11 +291,11 @@ public class Project
                     //generate commands for parts within the island
                     for (int k = 0; k < loIsland.Count; k++)
                     {
-                        ConfigurationPart xmlChildnode = loIsland[k];
+                        ConfigurationPart oIslandPart = loIsland[k];
 
-                        strIdentifier = xmlChildnode.GetIdentifier();
+                        strIdentifier = oIslandPart.GetIdentifier();
 
-                        loDBPart = xmlChildnode.GetPart();
+                        loDBPart = oIslandPart.GetPart();
 
                         if (loDBPart == null)
                         {
@@ -309,13 +307,13 @@ public class Project
                             loDeviceDescriptionsCommands.Add(loDBPart);
                         }
 
-                        strType = xmlChildnode.GetType();
+                        strType = oIslandPart.GetType();
                         switch (strType)
                         {
                             case "controller":
                                 break;
                             case "extension":
-                                string strBustype = xmlChildnode.GetBusType();
+                                string strBustype = oIslandPart.GetBusType();
                                 switch (strBustype)
                                 {
                                     case "TM2":
@@ -336,26 +334,26 @@ public class Project
                                 strFormattedCommand = string.Format("no command for type: {0}", strType);
                                 break;
                         }
-                        if (xmlChildnode != xmlNode) //das hauptmodul wurde bereits hinzugefügt
+                        if (oIslandPart != oMainPart) //das hauptmodul wurde bereits hinzugefügt
                         {
                             loConstructorDeclarationCommands.Add(strFormattedCommand);
                         }
 
                         // Handle cartridges
-                        if (xmlChildnode.HasCartridges())
+                        if (oIslandPart.HasCartridges())
                         {
-                            List<string> loCartridges = xmlChildnode.GetCartridges();
+                            List<string> loCartridges = oIslandPart.GetCartridges();
                             foreach (string strLoopCartridge in loCartridges)
                             {
-                                DBPart loDbPart = MainWindow.GetDB().GetPartByIdentifier(strLoopCartridge);
-                                if (loDbPart == null)
+                                DBPart loCartridgePart = MainWindow.GetDB().GetPartByIdentifier(strLoopCartridge);
+                                if (loCartridgePart == null)
                                 {
-                                    loDbPart = new DBPart();
-                                    loDbPart.Identifier = strLoopCartridge;
+                                    loCartridgePart = new DBPart();
+                                    loCartridgePart.Identifier = strLoopCartridge;
                                 }
-                                if (!loDeviceDescriptionsCommands.Contains(loDbPart))
+                                if (!loDeviceDescriptionsCommands.Contains(loCartridgePart))
                                 {
-                                    loDeviceDescriptionsCommands.Add(loDbPart);
+                                    loDeviceDescriptionsCommands.Add(loCartridgePart);
                                 }
                                 strFormattedCommand = string.Format(oSoMachineDatabase.GetCommandAddCartridge(), strLoopCartridge, strLoopCartridge);
                                 loConstructorDeclarationCommands.Add(strFormattedCommand);
@@ -490,8 +488,7 @@ public class Project
     public FileInfo[] GetAllProjectFiles()
     {
         DirectoryInfo dinfo = new DirectoryInfo(m_sProjectPath);
-        FileInfo[] Files = dinfo.GetFiles("*.msx");
-        return Files;
+        return dinfo.GetFiles("*.msx");
     }
 
     public bool IsProjectExisting(string filename)
@@ -524,7 +521,7 @@ public class Project
         return m_sCurrentProject;
     }
 
-    public Noesis.Collection GetPatsListCollection()
+    public Noesis.Collection GetPartsListCollection()
     {
         return m_PartsListCollection;
     }

@@ -57,14 +57,14 @@ public class PartsDetailsWindow {
 
         controllerList = listHeader.FindName<ListBox>("ControllerList");
         oScrollViewerListObject = MainWindow.oScrollViewerList.Add(new ScrollViewerListObject(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(controllerList, 0).As<Border>(), 0).As<ScrollViewer>()));
-        controllerList.SetItemsSource(MainWindow.GetInstance().GetProject().GetPatsListCollection());
+        controllerList.SetItemsSource(MainWindow.GetInstance().GetProject().GetPartsListCollection());
 
         return m_UIListWindow;
     }
 
     private void OnClose(BaseComponent b, RoutedEventArgs args) {
         controllerList.SetItemsSource(null);
-        MainWindow.GetInstance().GetPartsListUIElement().SetItemsSource(MainWindow.GetInstance().GetProject().GetPatsListCollection());
+        MainWindow.GetInstance().GetPartsListUIElement().SetItemsSource(MainWindow.GetInstance().GetProject().GetPartsListCollection());
         MainWindow.oScrollViewerList.Remove(oScrollViewerListObject);
     }
 }
