@@ -139,7 +139,7 @@ public class ConfigurationBuilder{
         {
             SControllerData oEntry = new SControllerData();
             oEntry.m_bValid = true;
-            oEntry.m_oPart = (DBPartController)(object)l[i];
+            oEntry.m_oPart = (DBPartController)l[i];
 
             oEntry.m_aTm3Extensions = new List<string>();
             oEntry.m_aTm4Extensions = new List<string>();
@@ -244,7 +244,7 @@ public class ConfigurationBuilder{
             Pair.Value.m_aCartridges.Clear();
         }
         #endregion
-            List<string> NoRelayMaxOneChecker = new List<string>();
+            List<string> lCartridgesToAdd = new List<string>();
         #region // 2. Check Ethernet network
 
         Enum_ethernet_network_ports eEthernetNetworkPorts = (Enum_ethernet_network_ports)oSettings["ethernet_network_ports"];
@@ -975,10 +975,10 @@ public class ConfigurationBuilder{
 
 
         // 11.5 Preferred connector style.
-        string str14Foster = string.Empty;
-        string str16Spring = string.Empty;
+        string str8Input24Vdc = string.Empty;
+        string str16Input24Vdc = string.Empty;
         string str32HE10 = string.Empty;
-        string str8Relay = "TM3DI8A";
+        string str8Input120Vac = "TM3DI8A";
         string str8RelayOut = string.Empty;
         string str16RelayOut = string.Empty;
         string str8TransistorOut = string.Empty;
@@ -994,8 +994,8 @@ public class ConfigurationBuilder{
         switch (ePreferredConnectorStyle)
         {
             case Enum_preferred_connector_style.any:
-                str14Foster = "TM3DI8";
-                str16Spring = "TM3DI16";
+                str8Input24Vdc = "TM3DI8";
+                str16Input24Vdc = "TM3DI16";
                 str32HE10 = "TM3DI32K";
                 str8RelayOut = "TM3DQ8R";
                 str16RelayOut = "TM3DQ16R";
@@ -1007,8 +1007,8 @@ public class ConfigurationBuilder{
                 str32TransistorSinkOut = "TM3DQ32UK";
                 break;
             case Enum_preferred_connector_style.screw:
-                str14Foster = "TM3DI8";
-                str16Spring = "TM3DI16";
+                str8Input24Vdc = "TM3DI8";
+                str16Input24Vdc = "TM3DI16";
                 str8RelayOut = "TM3DQ8R";
                 str16RelayOut = "TM3DQ16R";
                 str8TransistorOut = "TM3DQ8T";
@@ -1017,8 +1017,8 @@ public class ConfigurationBuilder{
                 str16TransistorSinkOut = "TM3DQ16U";
                 break;
             case Enum_preferred_connector_style.spring:
-                str14Foster = "TM3DI8G";
-                str16Spring = "TM3DI16G";
+                str8Input24Vdc = "TM3DI8G";
+                str16Input24Vdc = "TM3DI16G";
                 str8RelayOut = "TM3DQ8RG";
                 str16RelayOut = "TM3DQ16RG";
                 str8TransistorOut = "TM3DQ8TG";
@@ -1027,7 +1027,7 @@ public class ConfigurationBuilder{
                 str16TransistorSinkOut = "TM3DQ16UG";
                 break;
             case Enum_preferred_connector_style.HE10:
-                str16Spring = "TM3DI16K";
+                str16Input24Vdc = "TM3DI16K";
                 str32HE10 = "TM3DI32K";
                 str8RelayOut = "TM3DQ8R";
                 str16RelayOut = "TM3DQ16R";
@@ -1115,15 +1115,15 @@ public class ConfigurationBuilder{
                 while (nDesiredLogicInputs24Vdc > 0 && oValue.m_bValid)
                 {
                     // try to fill with smallest necessary or at least something matching
-                    if (nDesiredLogicInputs24Vdc <= 8 && str14Foster.Length > 0)
+                    if (nDesiredLogicInputs24Vdc <= 8 && str8Input24Vdc.Length > 0)
                     {
                         nDesiredLogicInputs24Vdc -= 8;
-                        AddTm3(oValue, str14Foster);
+                        AddTm3(oValue, str8Input24Vdc);
                     }
-                    else if (nDesiredLogicInputs24Vdc <= 16 && str16Spring.Length > 0)
+                    else if (nDesiredLogicInputs24Vdc <= 16 && str16Input24Vdc.Length > 0)
                     {
                         nDesiredLogicInputs24Vdc -= 16;
-                        AddTm3(oValue, str16Spring);
+                        AddTm3(oValue, str16Input24Vdc);
                     }
                     else if (nDesiredLogicInputs24Vdc <= 32 && str32HE10.Length > 0)
                     {
@@ -1135,30 +1135,30 @@ public class ConfigurationBuilder{
                         nDesiredLogicInputs24Vdc -= 32;
                         AddTm3(oValue, str32HE10);
                     }
-                    else if (nDesiredLogicInputs24Vdc >= 16 && str16Spring.Length > 0) //MAX16
+                    else if (nDesiredLogicInputs24Vdc >= 16 && str16Input24Vdc.Length > 0) //MAX16
                     {
                         nDesiredLogicInputs24Vdc -= 16;
-                        AddTm3(oValue, str16Spring);
+                        AddTm3(oValue, str16Input24Vdc);
                     }
-                    else if (nDesiredLogicInputs24Vdc >= 8 && str14Foster.Length > 0) //MAX8
+                    else if (nDesiredLogicInputs24Vdc >= 8 && str8Input24Vdc.Length > 0) //MAX8
                     {
                         nDesiredLogicInputs24Vdc -= 8;
-                        AddTm3(oValue, str14Foster);
+                        AddTm3(oValue, str8Input24Vdc);
                     }
                 }
 
                 while (nDesiredLogicInputs120Vac > 0 && oValue.m_bValid)
                 {
                     // try to fill with smallest necessary or at least something matching
-                    if (nDesiredLogicInputs120Vac <= 8 && str8Relay.Length > 0)
+                    if (nDesiredLogicInputs120Vac <= 8 && str8Input120Vac.Length > 0)
                     {
                         nDesiredLogicInputs120Vac -= 8;
-                        AddTm3(oValue, str8Relay);
+                        AddTm3(oValue, str8Input120Vac);
                     }
-                    else if (nDesiredLogicInputs120Vac >= 8 && str8Relay.Length > 0) //MAX8
+                    else if (nDesiredLogicInputs120Vac >= 8 && str8Input120Vac.Length > 0) //MAX8
                     {
                         nDesiredLogicInputs120Vac -= 8;
-                        AddTm3(oValue, str8Relay);
+                        AddTm3(oValue, str8Input120Vac);
                     }
                 }
 
@@ -1302,7 +1302,7 @@ public class ConfigurationBuilder{
                 if (nCartridgesFree > 0)
                 {
                     // first clear potential previous redundant cartridges.
-                    NoRelayMaxOneChecker.Clear();
+                    lCartridgesToAdd.Clear();
                     int surplusInput = 0, surplusOutput = 0;
 
                     if (oValue.m_oPart.Family == "M221" || oValue.m_oPart.Family == "M241")
@@ -1311,7 +1311,7 @@ public class ConfigurationBuilder{
                         {        
                             if (nDesiredAnalogCurrent > 0)
                             {
-                                NoRelayMaxOneChecker.Add(strAI2CStandard);
+                                lCartridgesToAdd.Add(strAI2CStandard);
                                 nDesiredAnalogCurrent -= 2;
                                 if (strAI2CStandard == strAI2CGold && nDesiredAnalogCurrent < 0)
                                 {
@@ -1328,20 +1328,20 @@ public class ConfigurationBuilder{
                                 }
                                 else
                                 {
-                                    NoRelayMaxOneChecker.Add(strAI2CGold);
+                                    lCartridgesToAdd.Add(strAI2CGold);
                                     nDesiredAnalogVoltage -= 2;
                                     nCartridgesFree--;
                                 }
                             }
                             else if (nDesiredAnalogNTC > 0)
                             {
-                                NoRelayMaxOneChecker.Add(strTI2C);
+                                lCartridgesToAdd.Add(strTI2C);
                                 nDesiredAnalogNTC -= 2;
                                 nCartridgesFree--;
                             }
                             else if (nDesiredAnalogOutputCurrent > 0)
                             {
-                                NoRelayMaxOneChecker.Add(strAQ2C);
+                                lCartridgesToAdd.Add(strAQ2C);
                                 nDesiredAnalogOutputCurrent -= 2;
                                 if (strAQ2C == strAQ2CV && nDesiredAnalogOutputCurrent < 0)
                                 {
@@ -1358,7 +1358,7 @@ public class ConfigurationBuilder{
                                 }
                                 else
                                 {
-                                    NoRelayMaxOneChecker.Add(strAQ2CV);
+                                    lCartridgesToAdd.Add(strAQ2CV);
                                     nDesiredAnalogOutputVoltage -= 2;
                                     nCartridgesFree--;
                                 }
@@ -1381,9 +1381,9 @@ public class ConfigurationBuilder{
                     }
                     else
                     {
-                        for (int i = 0; i < NoRelayMaxOneChecker.Count; i++)
+                        for (int i = 0; i < lCartridgesToAdd.Count; i++)
                         {
-                            oValue.m_aCartridges.Add(NoRelayMaxOneChecker[i]);
+                            oValue.m_aCartridges.Add(lCartridgesToAdd[i]);
                         }
                     }
                 }
