@@ -43,8 +43,7 @@ public static class FileCompression
 
         try
         {
-            string path = archive;
-            using (ZipInputStream stream = new ZipInputStream(File.OpenRead(path)))
+            using (ZipInputStream stream = new ZipInputStream(File.OpenRead(archive)))
             {
                 if (!Directory.Exists(output))
                 {

@@ -12,7 +12,7 @@ public class SelectCrossReferenceWindow {
     private int ButtonIndex;
     private string m_PartType;
     private static int m_FreeCartridgeSlots;
-    private const int TEXTCONTAINERFIXEDWITH = 200;
+    private const int TEXTCONTAINERFIXEDWIDTH = 200;
 
     private static Noesis.UICrossReference m_UICrossReference = null;
 
@@ -88,21 +88,21 @@ public class SelectCrossReferenceWindow {
 
         SubstitutionsList = new List<List<string>>();
 
-        foreach (List<string> ILatLoop in InsertTables) {
+        foreach (List<string> SubstitutionLoop in InsertTables) {
             bool bAllElementsValid = true;
-            for (int i = 0; i < ILatLoop.Count; i++) {
-                Debug.Log(i + ILatLoop[i]);
-                DBPart Temp = MainWindow.GetDB().GetPartByIdentifier(ILatLoop[i]);
+            for (int i = 0; i < SubstitutionLoop.Count; i++) {
+                Debug.Log(i + SubstitutionLoop[i]);
+                DBPart Temp = MainWindow.GetDB().GetPartByIdentifier(SubstitutionLoop[i]);
                 if (Temp == null) {
                     bAllElementsValid = false;
                 }
             }
 
             if (bAllElementsValid) {
-                SubstitutionsList.Add(ILatLoop);
+                SubstitutionsList.Add(SubstitutionLoop);
             }
             else {
-                Debug.Log("Substitution contains invalid element: " + ILatLoop);
+                Debug.Log("Substitution contains invalid element: " + SubstitutionLoop);
             }
         }
 
@@ -116,9 +116,9 @@ public class SelectCrossReferenceWindow {
             }
         }
 
-        foreach (List<string> ILatLoop in SubstitutionsList) {
-            AddPartEntry(ILatLoop, true);
-            AddConnections(ILatLoop); // for all substitutes that exist, determine connection counts
+        foreach (List<string> SubstitutionLoop in SubstitutionsList) {
+            AddPartEntry(SubstitutionLoop, true);
+            AddConnections(SubstitutionLoop); // for all substitutes that exist, determine connection counts
         }
 
         DBPart MyPart = MainWindow.GetDB().GetPartByIdentifier(SourcePartStr);
@@ -535,20 +535,19 @@ public class SelectCrossReferenceWindow {
 
     private void AddPartEntry(List<string> EntryList, bool IsSubstitute) {
         int maxParts = 3;
-        int textBlockWithFixed = TEXTCONTAINERFIXEDWITH;
+        int textBlockWidthFixed = TEXTCONTAINERFIXEDWIDTH;
         int buttonMargin = 24;
         bool AddUseThisButton = true;
 
         Noesis.StackPanel PartPanel = m_UICrossReference.FindName<Noesis.StackPanel>("PartPanel");
         Noesis.StackPanel ButtonPanel = m_UICrossReference.FindName<Noesis.StackPanel>("ButtonPanel");
         Noesis.TextBlock SubstituteTextBlock;
-        int iFreeCartridgeSlots;
         ConfigurationPart oController = null;
         if (EntryList == null) // added empty substitute
         {
             SubstituteTextBlock = new Noesis.TextBlock();
 
-            SubstituteTextBlock.SetWidth(textBlockWithFixed);
+            SubstituteTextBlock.SetWidth(textBlockWidthFixed);
             SubstituteTextBlock.SetTextAlignment(Noesis.TextAlignment.Justify);
             SubstituteTextBlock.SetFontSize(26.0f);
             PartPanel.GetChildren().Add(SubstituteTextBlock);
@@ -565,8 +564,7 @@ public class SelectCrossReferenceWindow {
                 m_FreeCartridgeSlots = 0;
                 if (DBControllerCartridges > 0) {
                     int ExistingCartridges = oController.GetCartridges().Count;
-                    iFreeCartridgeSlots = DBControllerCartridges - ExistingCartridges;
-                    m_FreeCartridgeSlots = iFreeCartridgeSlots;
+                    m_FreeCartridgeSlots = DBControllerCartridges - ExistingCartridges;
                 }
             }
 
@@ -601,7 +599,7 @@ public class SelectCrossReferenceWindow {
 
             SubstituteTextBlock = new Noesis.TextBlock(StaticStr);
 
-            SubstituteTextBlock.SetWidth(textBlockWithFixed);
+            SubstituteTextBlock.SetWidth(textBlockWidthFixed);
             SubstituteTextBlock.SetTextAlignment(Noesis.TextAlignment.Justify);
             SubstituteTextBlock.SetTextWrapping(Noesis.TextWrapping.NoWrap);
             SubstituteTextBlock.SetFontSize(26.0f);
@@ -612,7 +610,7 @@ public class SelectCrossReferenceWindow {
         if (IsSubstitute) {
             Noesis.Button PartButton = MainWindow.CreateButton("1", string.Empty, OnButtonUseThis, null);
 
-            PartButton.SetWidth(textBlockWithFixed - buttonMargin);
+            PartButton.SetWidth(textBlockWidthFixed - buttonMargin);
 
             Noesis.TextBlock btntxt = new Noesis.TextBlock(MainWindow.GetString("CrossRefTableUseThisBtn"));
             btntxt.SetTextWrapping(Noesis.TextWrapping.Wrap);
@@ -630,7 +628,7 @@ public class SelectCrossReferenceWindow {
             }
         }
         else {
-            SubstituteTextBlock.SetWidth(textBlockWithFixed + 55);
+            SubstituteTextBlock.SetWidth(textBlockWidthFixed + 55);
         }
     }
 

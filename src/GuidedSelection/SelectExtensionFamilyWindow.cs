@@ -10,8 +10,8 @@ public class SelectExtensionFamilyWindow {
     }
 
     public static UIListWindow OpenDialog() {
-        SelectExtensionFamilyWindow sci = new SelectExtensionFamilyWindow();
-        return sci.Init();
+        SelectExtensionFamilyWindow window = new SelectExtensionFamilyWindow();
+        return window.Init();
     }
 
     public static void CloseDialog()
@@ -36,8 +36,8 @@ public class SelectExtensionFamilyWindow {
         TextBlock lblDescripton2 = m_UIListWindow.FindName<TextBlock>("DescriptionLine2");
         lblDescripton2.SetText(MainWindow.GetString("SelectExtensionFamilyDescriptionLine2Txt"));
 
-        StackPanel TitlePanel = m_UIListWindow.FindName<StackPanel>("bottomPanel");
-        Button btnBack = TitlePanel.FindName<Button>("btnBack");
+        StackPanel BottomPanel = m_UIListWindow.FindName<StackPanel>("bottomPanel");
+        Button btnBack = BottomPanel.FindName<Button>("btnBack");
         btnBack.SetVisibility(Visibility.Visible);
 
         Grid ClientArea = m_UIListWindow.FindName<Grid>("ClientArea");
@@ -71,8 +71,8 @@ public class SelectExtensionFamilyWindow {
 
         //fetch current configuration controller's identifier
         Configuration CurrentConfig = MainWindow.GetInstance().GetProject().GetCurrentConfiguration();
-        string jsonControllerIdentifier = CurrentConfig.getControllerName();
-        DBPartController existingController = MainWindow.GetDB().GetPartByIdentifier(jsonControllerIdentifier) as DBPartController;
+        string controllerIdentifier = CurrentConfig.getControllerName();
+        DBPartController existingController = MainWindow.GetDB().GetPartByIdentifier(controllerIdentifier) as DBPartController;
 
         //for each row
         //add a certain amount of extension groups

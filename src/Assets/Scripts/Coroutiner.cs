@@ -11,9 +11,9 @@ public class Coroutiner : MonoBehaviour
         instance = this;
     }
 
-    public Coroutine StartNonMonoCoroutine(IEnumerator firstIterationResult)
+    public Coroutine StartNonMonoCoroutine(IEnumerator routine)
     {
-        return base.StartCoroutine(firstIterationResult);
+        return base.StartCoroutine(routine);
     }
 
     public void OnApplicationQuit()

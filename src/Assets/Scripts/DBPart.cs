@@ -149,10 +149,10 @@ public class DBPart
             {
                 List<string> substitution = new List<string>();
 
-                var elems2 = from par in x.Elements("substitutionpart") select par;
-                foreach (XElement x2 in elems2)
+                var substitutionParts = from par in x.Elements("substitutionpart") select par;
+                foreach (XElement substitutionPart in substitutionParts)
                 {
-                    substitution.Add(x2.Value);
+                    substitution.Add(substitutionPart.Value);
                 }
 
                 Substitutions.Add(substitution);

@@ -64,17 +64,17 @@ public class EditAccessorysWindow
         Noesis.TextBlock textDescription2 = m_UIListWindow.FindName<Noesis.TextBlock>("DescriptionLine2");
         textDescription2.SetText(MainWindow.GetString("EditAccessorysDesc2Txt"));
 
-        Noesis.Grid itemList = m_UIListWindow.FindName<Noesis.Grid>("ClientArea");
-        itemList.SetVerticalAlignment(Noesis.VerticalAlignment.Top);
+        Noesis.Grid clientArea = m_UIListWindow.FindName<Noesis.Grid>("ClientArea");
+        clientArea.SetVerticalAlignment(Noesis.VerticalAlignment.Top);
 
         // Ein Scrollviewer wird erstellt der auf der clientarea platziert wird
         Noesis.ScrollViewer sc = new Noesis.ScrollViewer();
 		// Das StackPanel wird als content des scrollViewer gesetzt
         Noesis.StackPanel panel = new Noesis.StackPanel();
-        sc.SetContent((Noesis.BaseComponent)panel);
+        sc.SetContent(panel);
 
 		// Add the Scrollviewer to the "client area" (Grid in the Window)
-        itemList.GetChildren().Add(sc);
+        clientArea.GetChildren().Add(sc);
         oScrollViewerListObject = MainWindow.oScrollViewerList.Add(new GCScrollViewerList.ScrollViewerListObject(sc));
 
 
@@ -110,9 +110,9 @@ public class EditAccessorysWindow
             }
 
             string strText = accessory.GetDescription();
-            string strImage = accessory.Identifier;
+            string strId = accessory.Identifier;
 
-            new AddConfigNumericBox(panel, OnItemChanged, strText, strImage, m_MainMargin, nValue, accessory.Identifier, 830);
+            new AddConfigNumericBox(panel, OnItemChanged, strText, strId, m_MainMargin, nValue, accessory.Identifier, 830);
 
         }
 

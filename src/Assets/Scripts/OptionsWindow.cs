@@ -96,11 +96,11 @@ public static UIOptionsWindow OpenDialog()
         // filter offers if the disabled setting is present
         if (m_sCurrentLanguage == "zh-CN")
         {
-            OffersList = sdb.Offers.Select(str => str).Where(str => str.enabled == true).ToList();
+            OffersList = sdb.Offers.Select(offer => offer).Where(offer => offer.enabled == true).ToList();
 		}
 		else
 		{
-            OffersList = sdb.Offers.Select(str => str).Where(str => str.enabled && str.id != "offer_china").ToList();
+            OffersList = sdb.Offers.Select(offer => offer).Where(offer => offer.enabled && offer.id != "offer_china").ToList();
         }
         foreach (Offer o in OffersList)
         {
@@ -109,15 +109,15 @@ public static UIOptionsWindow OpenDialog()
 
         List<string> UnitSystems = new List<string>();
         // filter UnitSystems if the disabled setting is present
-        UnitSystemsList = sdb.UnitSystems.Select(str => str).Where(str => str.enabled == true).ToList();
+        UnitSystemsList = sdb.UnitSystems.Select(unit => unit).Where(unit => unit.enabled == true).ToList();
         foreach (UnitSystem u in UnitSystemsList)
         {
             UnitSystems.Add(MainWindow.GetString(u.id));
         }
 
-        int iLanguageIndex = sdb.LanguageHasIndex(m_sCurrentLanguage);
-        LanguageComboBoxIndex = iLanguageIndex;
-        m_LanguageComboBox.SetSelectedIndex( iLanguageIndex);
+        int iIndex = sdb.LanguageHasIndex(m_sCurrentLanguage);
+        LanguageComboBoxIndex = iIndex;
+        m_LanguageComboBox.SetSelectedIndex( iIndex);
         m_OfferComboBox.RemoveAllItems();
         m_OfferComboBox.AddItems(offers);
         // when switching from english to chinese -> switch offer to global, otherwise it will not be in the list of offers
@@ -125,13 +125,13 @@ public static UIOptionsWindow OpenDialog()
         {
             m_sCurrentOffer = "offer_global";
         }
-        iLanguageIndex = sdb.OfferHasIndex(m_sCurrentOffer);
-        m_OfferComboBox.SetSelectedIndex(iLanguageIndex);
+        iIndex = sdb.OfferHasIndex(m_sCurrentOffer);
+        m_OfferComboBox.SetSelectedIndex(iIndex);
         
         m_UnitSystemComboBox.RemoveAllItems();
         m_UnitSystemComboBox.AddItems(UnitSystems);
-        iLanguageIndex = sdb.UnitSystemHasIndex(m_sCurrentUnitSystem);
-        m_UnitSystemComboBox.SetSelectedIndex(iLanguageIndex);
+        iIndex = sdb.UnitSystemHasIndex(m_sCurrentUnitSystem);
+        m_UnitSystemComboBox.SetSelectedIndex(iIndex);
     }
 
     private UIOptionsWindow Init()
@@ -150,21 +150,21 @@ public static UIOptionsWindow OpenDialog()
         MainWindow.AddUIElement(m_UIOptionsWindow);
 
         // remove the editor window area limitations
-        var r = m_UIOptionsWindow.FindName<StackPanel>("bottomPanel");
-        r.SetVisibility(Visibility.Collapsed);
+        var bottomPanel = m_UIOptionsWindow.FindName<StackPanel>("bottomPanel");
+        bottomPanel.SetVisibility(Visibility.Collapsed);
         m_OkButton = m_UIOptionsWindow.FindName<Button>("btnOK");
         m_OkButton.Click += OnOK;
         m_CloseButton = m_UIOptionsWindow.FindName<Button>("btnClose");
         m_CloseButton.Click += OnClose;
 
-        var r2 = m_UIOptionsWindow.FindName<Grid>("ClientArea");
-        r2.SetVerticalAlignment(VerticalAlignment.Center);
-        r2.SetHorizontalAlignment(HorizontalAlignment.Center);
+        var clientArea = m_UIOptionsWindow.FindName<Grid>("ClientArea");
+        clientArea.SetVerticalAlignment(VerticalAlignment.Center);
+        clientArea.SetHorizontalAlignment(HorizontalAlignment.Center);
 
         var scrollviewer = new ScrollViewer();
         var panel = new StackPanel();
         scrollviewer.SetContent(panel);
-        r2.GetChildren().Add(scrollviewer);
+        clientArea.GetChildren().Add(scrollviewer);
         oScrollViewerListObject = MainWindow.oScrollViewerList.Add(new GCScrollViewerList.ScrollViewerListObject(scrollviewer));
 
         m_LanguageComboBox = new UILanguageComboboxInput();
@@ -175,7 +175,7 @@ public static UIOptionsWindow OpenDialog()
 
         // filter languages if the unlocalised setting is present
         StringDatabase sdb = MainWindow.GetStringDB();
-        LanguagesList = sdb.Languages.Select(str => str).Where(str => str.enabled == true).ToList();
+        LanguagesList = sdb.Languages.Select(lang => lang).Where(lang => lang.enabled == true).ToList();
         Collection collection = new Collection();
         int i = 0;
         foreach (Language lang in LanguagesList)

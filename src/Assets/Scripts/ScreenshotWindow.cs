@@ -102,7 +102,7 @@ public class ScreenshotWindow
         int height = 1536;
 
         RenderTexture rt = new RenderTexture(width, height, 24);
-        Texture2D screenShot = new Texture2D((int)width, (int)height, TextureFormat.RGB24, false);
+        Texture2D screenShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 
         foreach (Camera cam in Camera.allCameras)
         {
@@ -121,7 +121,7 @@ public class ScreenshotWindow
         UnityEngine.Object.Destroy(rt);
 
         // Flip screenshot
-        Texture2D flippedShot = new Texture2D((int)width, (int)height, TextureFormat.RGB24, false);
+        Texture2D flippedShot = new Texture2D(width, height, TextureFormat.RGB24, false);
         for (int nY = 0; nY < height; nY++)
         {
             UnityEngine.Color[] pix = screenShot.GetPixels(0, nY, width, 1);

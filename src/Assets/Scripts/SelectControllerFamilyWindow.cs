@@ -29,10 +29,10 @@ public class SelectControllerFamilyWindow
 
         TextBlock title = m_UIListWindow.FindName<TextBlock>("WindowTitle");
         title.SetText(MainWindow.GetString("SelectControllerFamilyWindowTitleTxt"));
-        TextBlock title2 = m_UIListWindow.FindName<TextBlock>("DescriptionLine1");
-        title2.SetText(MainWindow.GetString("SelectControllerFamilyDescriptionLine1Txt"));
-        TextBlock title3 = m_UIListWindow.FindName<TextBlock>("DescriptionLine2");
-        title3.SetText(MainWindow.GetString("SelectControllerFamilyDescriptionLine2Txt"));
+        TextBlock descriptionLine1 = m_UIListWindow.FindName<TextBlock>("DescriptionLine1");
+        descriptionLine1.SetText(MainWindow.GetString("SelectControllerFamilyDescriptionLine1Txt"));
+        TextBlock descriptionLine2 = m_UIListWindow.FindName<TextBlock>("DescriptionLine2");
+        descriptionLine2.SetText(MainWindow.GetString("SelectControllerFamilyDescriptionLine2Txt"));
 
         Noesis.Grid clientArea = m_UIListWindow.FindName<Noesis.Grid>("ClientArea");
         clientArea.SetHorizontalAlignment(HorizontalAlignment.Center);

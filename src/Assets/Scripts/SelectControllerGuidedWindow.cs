@@ -220,8 +220,7 @@ public class SelectControllerGuidedWindow
     private void ReloadCartridgesAndAccessorys()
     {
         //cartridges
-        List<DBPart> cartridgesData = MainWindow.GetDB().GetAllCompatibleObjectsOfType(m_ControllerId, "cartridge");
-        m_CartridgeslotData = cartridgesData;
+        m_CartridgeslotData = MainWindow.GetDB().GetAllCompatibleObjectsOfType(m_ControllerId, "cartridge");
 
         List<string> currentCartridges = m_oPart.GetCartridges();
         m_Cartridgeslot1.SetDefault();
@@ -277,10 +276,10 @@ public class SelectControllerGuidedWindow
 
     private void SetComboElementVisibility(Noesis.UIAssistantSelectionElement containerElement, string identifier, Noesis.Visibility visible)
     {
-        Noesis.ComboBox slot1Box = containerElement.FindName<Noesis.ComboBox>(identifier + "Box");
-        slot1Box.SetVisibility(visible);
-        Noesis.TextBlock slot1Name = containerElement.FindName<Noesis.TextBlock>(identifier + "Name");
-        slot1Name.SetVisibility(visible);
+        Noesis.ComboBox comboBox = containerElement.FindName<Noesis.ComboBox>(identifier + "Box");
+        comboBox.SetVisibility(visible);
+        Noesis.TextBlock nameBlock = containerElement.FindName<Noesis.TextBlock>(identifier + "Name");
+        nameBlock.SetVisibility(visible);
     }
 
     private void SetTextElementVisibility(Noesis.UIAssistantSelectionElement containerElement, string identifier, Noesis.Visibility visible)
@@ -598,8 +597,8 @@ public class SelectControllerGuidedWindow
         int cartridgeCount = Int32.Parse(m_Cartridgeslots);
         
         //update the comboboxes
-        bool bTMC2SL1 = false;
-        bool bOtherSlots = false;
+        bool bSlot1TMC2SL1 = false;
+        bool bSlot2TMC2SL1 = false;
         if (cartridgeCount > 1)
         {
             int cat1 = m_Cartridgeslot1.GetSelectedIndex();
@@ -607,11 +606,11 @@ public class SelectControllerGuidedWindow
             //check for combination of TMC2SL1 and TMC2REV1 etc.
             if (cat1 > 0 && m_CartridgeslotData.Exists(c => c.Identifier == "TMC2SL1" && c.GetDescription() == m_Cartridgeslot1.GetSelectedItem()))
             {
-                bTMC2SL1 = true;
+                bSlot1TMC2SL1 = true;
             }
             if (cat2 > 0 && m_CartridgeslotData.Exists(c => c.Identifier == "TMC2SL1" && c.GetDescription() == m_Cartridgeslot2.GetSelectedItem()))
             {
-                bOtherSlots = true;
+                bSlot2TMC2SL1 = true;
             }
         }
 
@@ -619,7 +618,7 @@ public class SelectControllerGuidedWindow
         if (cartridgeCount > 0)
         {
             SetComboElementVisibility(m_guidedElement, "combo6", Noesis.Visibility.Visible);
-            UpdateCardridgeSlot(m_Cartridgeslot1, sLocale, bOtherSlots);
+            UpdateCardridgeSlot(m_Cartridgeslot1, sLocale, bSlot2TMC2SL1);
             if (cartridges.Count > 0)
             {
                 //add missing local content to combo
@@ -641,7 +640,7 @@ public class SelectControllerGuidedWindow
         if (cartridgeCount > 1)
         {
             SetComboElementVisibility(m_guidedElement, "combo7", Noesis.Visibility.Visible);
-            UpdateCardridgeSlot(m_Cartridgeslot2, sLocale, bTMC2SL1);
+            UpdateCardridgeSlot(m_Cartridgeslot2, sLocale, bSlot1TMC2SL1);
             if (cartridges.Count > 1)
             {   
                 //add missing local content to combo

@@ -218,8 +218,8 @@ public class SelectExtensionGuidedWindow
             SetTextElementVisibility(m_guidedElement,"text1", Visibility.Visible);
             ReloadAccessorys();
 
-            var linkedText      = m_guidedElement.FindName("text1Btn")     as Button;
-            linkedText.Click    += OnEditAccessories;
+            var accessoryBtn    = m_guidedElement.FindName("text1Btn")     as Button;
+            accessoryBtn.Click  += OnEditAccessories;
         }
 
         return m_UIListWindow;
@@ -260,8 +260,8 @@ public class SelectExtensionGuidedWindow
 
     void SetTextElementVisibility(UIAssistantSelectionElement containerElement, string identifier, Visibility visible)
     {
-        var Box         = containerElement.FindName(identifier + "Block")   as TextBlock;
-        Box.SetVisibility(visible);
+        var textBlock   = containerElement.FindName(identifier + "Block")   as TextBlock;
+        textBlock.SetVisibility(visible);
 
         var borderBox   = containerElement.FindName(identifier + "Border")  as Border;
         borderBox.SetVisibility(visible);
@@ -396,15 +396,15 @@ public class SelectExtensionGuidedWindow
 
         if(m_DataBoxes["category"].IsLoggedIn() && type != "category")
         {
-            Extensions = Extensions.Select(x => x).Where(x => (x as DBPartExtension).GetCategory() == m_Category).ToList();
+            Extensions = Extensions.Select(x => x).Where(x => x.GetCategory() == m_Category).ToList();
         }
         if(m_DataBoxes["description"].IsLoggedIn() && type != "description")
         {
-            Extensions = Extensions.Select(x => x).Where(x => (x as DBPartExtension).GetDescription() == m_Description).ToList();
+            Extensions = Extensions.Select(x => x).Where(x => x.GetDescription() == m_Description).ToList();
         }
         if(m_DataBoxes["connector"].IsLoggedIn() && type != "connector")
         {
-            Extensions = Extensions.Select(x => x).Where(x => (x as DBPartExtension).GetConnector() == m_Connector).ToList();
+            Extensions = Extensions.Select(x => x).Where(x => x.GetConnector() == m_Connector).ToList();
         }
 
         if(type == "category")
@@ -414,13 +414,13 @@ public class SelectExtensionGuidedWindow
         }
         else if(type == "description")
         {
-            var li = Extensions.Select(x => x.GetDescription()).ToList();
-            return li.Distinct().ToList();
+            var descriptions = Extensions.Select(x => x.GetDescription()).ToList();
+            return descriptions.Distinct().ToList();
         }
         else if(type == "connector")
         {
-            var con = Extensions.Select(x => x.GetConnector()).ToList();
-            return con.Distinct().ToList();
+            var connectors = Extensions.Select(x => x.GetConnector()).ToList();
+            return connectors.Distinct().ToList();
         }
 
         return null;
@@ -441,16 +441,16 @@ public class SelectExtensionGuidedWindow
             CloseDialog();
 
         var config     = MainWindow.GetInstance().GetProject().GetCurrentConfiguration();
-        var tm2        = new List<string>();
+        var tm3        = new List<string>();
         var tm4        = new List<string>();
 
         // Add one extension to current configuration
         if(m_GroupName == "TM4")
             tm4.Add(m_ExtensionId);
         else
-            tm2.Add(m_ExtensionId);
+            tm3.Add(m_ExtensionId);
 
-        ConfigurationBuilder.AddExtensionsToConfig(config, tm2, tm4, true);
+        ConfigurationBuilder.AddExtensionsToConfig(config, tm3, tm4, true);
     }
 
     void OnEditAccessories(BaseComponent b, RoutedEventArgs a)
@@ -493,10 +493,10 @@ public class SelectExtensionGuidedWindow
             accessorysLabel += String.Format(MainWindow.GetString("format.bom.accessories.controller"), entry.Value, description);
         }
 
-        int cb1 = accessorysLabel.LastIndexOf(",");
+        int commaIndex = accessorysLabel.LastIndexOf(",");
 
-        if(cb1 >= 0)
-            accessorysLabel = accessorysLabel.Remove(cb1);
+        if(commaIndex >= 0)
+            accessorysLabel = accessorysLabel.Remove(commaIndex);
 
         m_AccessoryUI.SetText(accessorysLabel);
     }

@@ -71,16 +71,16 @@ public class AddConfigurationPg2Window
         // create ControllerSelectionAddConfig for each controllerFamily
         string locale = MainWindow.GetInstance().GetLocale();
         ConfigurationBuilder configs = MainWindow.GetInstance().GetConfigBuilder();
-        int i2 = 0;
+        int placedCount = 0;
         foreach (DBPart controllerFamilyPart in controllerFamilyParts)
         {
-            int currentRow = Mathf.FloorToInt(i2 / columns);
+            int currentRow = Mathf.FloorToInt(placedCount / columns);
             if (configs.IsConfigurationsAvailable(controllerFamilyPart.Identifier))
             {
                 ControllerSelectionAddConfig controllerSelection = ControllerSelectionAddConfig.Create();
                 containerList[currentRow].GetChildren().Add(controllerSelection.GetUIElement());
                 controllerSelection.Init(controllerFamilyPart.GetDisplayName(), controllerFamilyPart.Identifier, controllerFamilyPart.GetDescription(), controllerFamilyPart.Dialogimg);
-                i2++;
+                placedCount++;
             }
         }
 

@@ -4,7 +4,7 @@ using System;
 
 public class PopUpButtonListExport {
     private static UIPopUpButtonListExport m_UIPopUp;
-    private string m_ExportetFile;
+    private string m_ExportedFile;
     private string m_MailText;
     public PopUpButtonListExport() {
 
@@ -71,7 +71,7 @@ public class PopUpButtonListExport {
         }
 
         MainWindow.GetInstance().GetProject().SaveAsSoMachineScript(FullFilename, true);
-        m_ExportetFile = FullFilename;
+        m_ExportedFile = FullFilename;
         m_MailText = MainWindow.GetString("MailTxt");
 
         Coroutiner.instance.StartNonMonoCoroutine(CoWaitForFileAndExport(Export));
@@ -88,7 +88,7 @@ public class PopUpButtonListExport {
         }
 
         MainWindow.GetInstance().GetProject().Save(FullFilename, true);
-        m_ExportetFile = FullFilename;
+        m_ExportedFile = FullFilename;
         m_MailText = MainWindow.GetString("MailTxt");
 
         Coroutiner.instance.StartNonMonoCoroutine(CoWaitForFileAndExport(Export));
@@ -115,25 +115,25 @@ public class PopUpButtonListExport {
             }
             fs.Close();
         }
-        m_ExportetFile = FullFilename;
+        m_ExportedFile = FullFilename;
         m_MailText = MainWindow.GetString("MailTxt");
 
         Coroutiner.instance.StartNonMonoCoroutine(CoWaitForFileAndExport(Export));
     }
 
     private System.Collections.IEnumerator CoWaitForFileAndExport(string FilePath) {
-        while (!System.IO.File.Exists(FilePath + m_ExportetFile)) {
+        while (!System.IO.File.Exists(FilePath + m_ExportedFile)) {
             yield return null;
         }
 
         OpenExplorerPopUp(OnExportCallback);
     }
     private void OpenExplorerPopUp(Func<string, bool> function) {
-        GenericInfoPopup.OpenDialog(MainWindow.GetString("GenericInfoPopupExportTxt"), string.Format(MainWindow.GetString("GenericInfoPopupExportShowTxt"), m_ExportetFile), MainWindow.GetString("GlobalNoBtn"), MainWindow.GetString("GlobalYesBtn"), function);
+        GenericInfoPopup.OpenDialog(MainWindow.GetString("GenericInfoPopupExportTxt"), string.Format(MainWindow.GetString("GenericInfoPopupExportShowTxt"), m_ExportedFile), MainWindow.GetString("GlobalNoBtn"), MainWindow.GetString("GlobalYesBtn"), function);
     }
     private bool OnExportCallback(string ButtonName) {
         if (ButtonName == MainWindow.GetString("GlobalYesBtn")) {
-            Communication.eMail(m_MailText, "Export/" + m_ExportetFile);
+            Communication.eMail(m_MailText, "Export/" + m_ExportedFile);
         }
         CloseDialog();
         return true;

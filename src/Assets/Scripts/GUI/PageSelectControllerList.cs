@@ -19,8 +19,8 @@ namespace Noesis.Extended
         }
         public static UIListWindow OpenDialog(Dictionary<string, object> data)
         {
-            SelectControllerListWindow upsListWindow = new SelectControllerListWindow();
-            return upsListWindow.Init(data["group"] as string);
+            SelectControllerListWindow controllerListWindow = new SelectControllerListWindow();
+            return controllerListWindow.Init(data["group"] as string);
         }
 
         public static void CloseDialog()

@@ -19,10 +19,10 @@ namespace Noesis.Extended
         {
         }
 
-        public static UIListWindow OpenDialog(string crt, bool bReset = true)
+        public static UIListWindow OpenDialog(string strType, bool bReset = true)
         {
             SelectCrossRefGuidedWindow wnd = new SelectCrossRefGuidedWindow();
-            backSource = crt;
+            backSource = strType;
             return wnd.Init(bReset);
         }
 
@@ -79,7 +79,7 @@ namespace Noesis.Extended
             TextBlock vendorName = guidedElement.FindName<Noesis.TextBlock>("combo1Name");
             m_ReferenceBox = guidedElement.FindName<Noesis.ComboBox>("combo2Box");
             TextBlock referenceName = guidedElement.FindName<Noesis.TextBlock>("combo2Name");
-            Collection refsList = new Noesis.Collection();
+            Collection vendorList = new Noesis.Collection();
 
             vendorName.SetText(MainWindow.GetString("SelectCrossRefGuidedVendorTxt"));
             referenceName.SetText(MainWindow.GetString("SelectCrossRefGuidedReferenceTxt"));
@@ -87,12 +87,12 @@ namespace Noesis.Extended
             System.Collections.Generic.List<string> vendors = MainWindow.GetDB().GetFamiliesByType(backSource);
             foreach (string vendor in vendors)
             {
-                refsList.Add(vendor);
+                vendorList.Add(vendor);
             }
 
            
-            m_VendorBox.SetItemsSource(refsList);
-            m_VendorBox.SetSelectedItem(refsList.Get((uint)m_SelectedVendorIndex));
+            m_VendorBox.SetItemsSource(vendorList);
+            m_VendorBox.SetSelectedItem(vendorList.Get((uint)m_SelectedVendorIndex));
             Visual child = VisualTreeHelper.GetChild(m_VendorBox, 0);
             ToggleButton button = VisualTreeHelper.GetChild(child, 0).As<ToggleButton>();
             button.Unchecked += OnVendorSelected;
@@ -101,7 +101,7 @@ namespace Noesis.Extended
             button.Unchecked += OnReferenceSelected;
 
             
-            UpdateReferenceBox(refsList.Get((uint)m_SelectedVendorIndex).AsString());
+            UpdateReferenceBox(vendorList.Get((uint)m_SelectedVendorIndex).AsString());
 
             return m_UIListWindow;
         }

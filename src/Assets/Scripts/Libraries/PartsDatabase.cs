@@ -134,7 +134,7 @@ public class PartsDatabase
     public string GetDescription(string id)
     {
         var crlist = new List<DBPart>();
-        crlist = (from str in m_PartList where str.Identifier == id select str).ToList();
+        crlist = (from part in m_PartList where part.Identifier == id select part).ToList();
         string ret;
         var currentLang = MainWindow.GetInstance().GetLocale();
         if (crlist[0] is DBPartController)
@@ -158,7 +158,7 @@ public class PartsDatabase
     public string GetName(string id)
     {
         var crlist = new List<DBPart>();
-        crlist = (from str in m_PartList where str.Identifier == id select str).ToList();
+        crlist = (from part in m_PartList where part.Identifier == id select part).ToList();
         string locale = MainWindow.GetInstance().GetLocale();
         var name = crlist[0].GetCategory();
 
@@ -169,7 +169,7 @@ public class PartsDatabase
                 DBPartController controller = (DBPartController)crlist[0];
 
                 var fcrlist = new List<DBPart>();
-                fcrlist = (from str in m_PartList where str.Identifier == controller.Family select str).ToList();
+                fcrlist = (from part in m_PartList where part.Identifier == controller.Family select part).ToList();
                 name = fcrlist[0].GetDisplayName();
             }
             else if (crlist[0] is DBPartExtension)
@@ -177,7 +177,7 @@ public class PartsDatabase
                 DBPartExtension extension = (DBPartExtension)crlist[0];
 
                 var fcrlist = new List<DBPart>();
-                fcrlist = (from str in m_PartList where str.Identifier == extension.Family select str).ToList();
+                fcrlist = (from part in m_PartList where part.Identifier == extension.Family select part).ToList();
                 name = fcrlist[0].GetDisplayName();
             }
             else if (crlist[0] is DBPartCartridge)
@@ -189,7 +189,7 @@ public class PartsDatabase
                 DBPartAccessory accessory = (DBPartAccessory)crlist[0];
 
                 var fcrlist = new List<DBPart>();
-                fcrlist = (from str in m_PartList where str.Identifier == accessory.Family select str).ToList();
+                fcrlist = (from part in m_PartList where part.Identifier == accessory.Family select part).ToList();
                 if (fcrlist.Count > 0)
                 {
                     name = fcrlist[0].GetDisplayName();
@@ -204,7 +204,7 @@ public class PartsDatabase
                 DBPartCable cable = (DBPartCable)crlist[0];
 
                 var fcrlist = new List<DBPart>();
-                fcrlist = (from str in m_PartList where str.Identifier == cable.Family select str).ToList();
+                fcrlist = (from part in m_PartList where part.Identifier == cable.Family select part).ToList();
                 if (fcrlist.Count > 0)
                 {
                     name = fcrlist[0].GetDisplayName();
@@ -247,17 +247,17 @@ public class PartsDatabase
         }
         else if (type == "accessory")
         {
-            var antennaList = (from part in partList
+            var accessoryList = (from part in partList
                                select part as DBPartAccessory into rPart
                                where rPart.INController.ContainsKey(familyID) || rPart.INController.ContainsKey(controllerID)
                                select rPart).ToList();
 
-            var filteredAntennaList = (from part in antennaList
+            var filteredAccessoryList = (from part in accessoryList
                                        select part into rPart
                                        where !rPart.EXController.ContainsKey(controllerID)
                                        select rPart).ToList();
 
-            compatibleObjects = (from part in filteredAntennaList 
+            compatibleObjects = (from part in filteredAccessoryList 
                                 select (DBPart)part).ToList();
 
         }
