@@ -63,7 +63,7 @@ public class PopUpButtonListExport {
         string Export = MainWindow.GetInstance().GetProject().GetExportPath();
         DateTime systemTime = DateTime.Now;
 
-        string FullFilename = "project" + systemTime.Year + systemTime.Month + systemTime.Day + systemTime.Hour + systemTime.Minute + systemTime.Second + ".py";
+        string FullFilename = "project" + systemTime.ToString("yyyyMMddHHmmss") + ".py";
 
         if (System.IO.File.Exists(Export + FullFilename))
         {
@@ -81,7 +81,7 @@ public class PopUpButtonListExport {
         string Export = MainWindow.GetInstance().GetProject().GetExportPath();
         DateTime systemTime = DateTime.Now;
 
-        string FullFilename = "project" + systemTime.Year + systemTime.Month + systemTime.Day + systemTime.Hour + systemTime.Minute + systemTime.Second + ".msx";
+        string FullFilename = "project" + systemTime.ToString("yyyyMMddHHmmss") + ".msx";
 
         if (System.IO.File.Exists(Export + FullFilename)) {
             System.IO.File.Delete(Export + FullFilename);
@@ -104,7 +104,7 @@ public class PopUpButtonListExport {
         unicodeText.CopyTo(fileData, unicodePreamble.Length);
         DateTime systemTime = DateTime.Now;
         string Export = MainWindow.GetInstance().GetProject().GetExportPath();
-        string FullFilename = "partslist_" + systemTime.Year + systemTime.Month + systemTime.Day + systemTime.Hour + systemTime.Minute + systemTime.Second + ".csv";
+        string FullFilename = "partslist_" + systemTime.ToString("yyyyMMddHHmmss") + ".csv";
         if (System.IO.File.Exists(Export + FullFilename)) {
             System.IO.File.Delete(Export + FullFilename);
         }
